@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by objects that respond to the Android hardware back button.
+/// </summary>
+public interface IAndroidHardwareBackButtonHandler
+{
+	void AndroidHardwareBackButtonBehaviour();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Notified once remote configuration loading has completed.
+/// </summary>
+public interface RemoteConfigurationDelegate 
+{
+	void OnRemoteConfigurationComplete();
+}
