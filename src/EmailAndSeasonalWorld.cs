@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Highlights.WallE;
 
 public class EmailAndSeasonalWorld : World {
 	public GameObject emailRacerPrefab;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Highlights.Extensions;
 using System;
 using System.Collections.Generic;
 using GalraNix;

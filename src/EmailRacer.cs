@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using DG.Tweening;
 using GalraNix;
-using Highlights.WallE;
 
 /// <summary>
 /// Locked until the email flag is stored. A tap opens the parent gate, then the email popup, then

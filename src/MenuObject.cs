@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using UnityEngine.Rendering;
 using UnityEngine.EventSystems;
 
 public class MenuObject : OrientableButton, IPointerDownHandler

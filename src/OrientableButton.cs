@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening.Plugins.Options;
 using DG.Tweening;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.CrashReportHandler;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Purchasing;
 using GalraNix;
 
 /// <summary>

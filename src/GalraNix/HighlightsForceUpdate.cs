@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GalraNix.MiniJSON;
+using MiniJSON;
 
 namespace GalraNix
 {

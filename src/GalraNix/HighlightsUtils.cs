@@ -10,7 +10,7 @@ namespace GalraNix
         /// </summary>
         public static void Log(string message)
         {
-            
+            Debug.Log(message);
         }
     }
 }
