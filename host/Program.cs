@@ -30,16 +30,8 @@ namespace Host
             if (streamingAssets == null) { Console.Error.WriteLine("StreamingAssets/ not found"); return 1; }
             Directory.CreateDirectory(dataDir);
 
-            using (ContentServer server = new ContentServer(Path.Combine(streamingAssets, "Server")))
+            using (ContentServer server = Start(streamingAssets, dataDir, scene))
             {
-                server.Start();
-                Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
-                Runtime.Configure(dataDir, streamingAssets);
-                Scenes.RegisterAll();
-                if (scene == null) SceneManager.LoadScene(0);
-                else SceneManager.LoadScene(scene);
-                Runtime.Step();
-
                 string line;
                 while ((line = Console.In.ReadLine()) != null)
                 {
@@ -55,7 +47,31 @@ namespace Host
             return 0;
         }
 
-        static string FindStreamingAssets()
+        /// <summary>
+        /// Starts the server stand-in, points the address setting and the engine at it and at the
+        /// data folder, registers the scenes and loads the first one (or, for --scene, the
+        /// managers' boot scene and then that scene). The caller disposes the server.
+        /// </summary>
+        public static ContentServer Start(string streamingAssets, string dataDir, string scene)
+        {
+            ContentServer server = new ContentServer(Path.Combine(streamingAssets, "Server"));
+            server.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
+            Runtime.Configure(dataDir, streamingAssets);
+            Scenes.RegisterAll();
+            if (scene == null) SceneManager.LoadScene(0);
+            else
+            {
+                Runtime.RegisterScene("Boot", SplashScene.Managers);
+                SceneManager.LoadScene("Boot");
+                Runtime.Step();
+                SceneManager.LoadScene(scene);
+            }
+            Runtime.Step();
+            return server;
+        }
+
+        public static string FindStreamingAssets()
         {
             foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
             {
@@ -68,7 +84,7 @@ namespace Host
             return null;
         }
 
-        static void Command(string line)
+        public static void Command(string line)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             string rest = line.Substring(words[0].Length).Trim();
@@ -131,7 +147,8 @@ namespace Host
         }
 
         // A path from a root ("Canvas/Buttons/HomeButton") or from any object of that first name,
-        // inactive ones included; a bare name finds the first such object.
+        // inactive ones included; a bare name finds the first such object ("X" also finds an
+        // instantiated "X(Clone)").
         static GameObject Find(string path)
         {
             string first = path.Split('/')[0];
@@ -140,7 +157,7 @@ namespace Host
             foreach (GameObject root in Runtime.GetRootGameObjects()) Collect(root.transform, all);
             foreach (Transform t in all)
             {
-                if (t.name != first) continue;
+                if (t.name != first && t.name != first + "(Clone)") continue;
                 Transform found = rest == null ? t : t.Find(rest);
                 if (found != null) return found.gameObject;
             }
@@ -195,6 +212,7 @@ namespace Host
             GameObject go = t.gameObject;
             text.Append(' ', depth * 2).Append(go.name);
             if (!go.activeSelf) text.Append(" (inactive)");
+            if (t.localScale == Vector3.zero) text.Append(" (scale 0)");
             Text label = go.GetComponent<Text>();
             if (label != null) text.Append(" text=\"").Append(label.text).Append('"');
             Image image = go.GetComponent<Image>();

@@ -1,4 +1,3 @@
-using System;
 using GalraNix;
 using Spine.Unity;
 using UnityEngine;

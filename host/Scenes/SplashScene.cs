@@ -16,17 +16,7 @@ namespace Host
         {
             Runtime.RegisterScene("Scenes/Splash", () =>
             {
-                GameObject managers = Scenes.Obj("Managers");
-                managers.AddComponent<HighlightsForceUpdate>();
-                managers.AddComponent<HighlightsPushNotifications>();
-                Scenes.Obj("RemoteConfigurationManager", managers).AddComponent<RemoteConfigurationManager>();
-                GameObject subscription = Scenes.Obj("SubscriptionManager", managers);
-                subscription.AddComponent<SubscriptionManager>();
-                Scenes.Obj("Purchaser", subscription).AddComponent<Purchaser>();
-                Scenes.Obj("DecideLaterManager", managers).AddComponent<DecideLaterManager>();
-                Scenes.Obj("SpecialContentManager", managers).AddComponent<SpecialContentManager>();
-                Scenes.Obj("HiddenPicturesLocalizationManager", managers).AddComponent<HiddenPicturesLocalizationManager>();
-
+                Managers();
                 GameObject canvas = Scenes.Obj("Canvas");
                 Image logo = Scenes.Obj("HighlightsLogo", canvas).AddComponent<Image>();
                 logo.color = Color.black;
@@ -39,6 +29,24 @@ namespace Host
                 splash.buildInfoLabel = buildInfo;
                 splash.showFPSLabel = fps;
             });
+        }
+
+        /// <summary>
+        /// The managers that live across scenes. A start at another scene (--scene) builds them
+        /// first, in a boot scene of their own, as the splash would have.
+        /// </summary>
+        public static void Managers()
+        {
+            GameObject managers = Scenes.Obj("Managers");
+            managers.AddComponent<HighlightsForceUpdate>();
+            managers.AddComponent<HighlightsPushNotifications>();
+            Scenes.Obj("RemoteConfigurationManager", managers).AddComponent<RemoteConfigurationManager>();
+            GameObject subscription = Scenes.Obj("SubscriptionManager", managers);
+            subscription.AddComponent<SubscriptionManager>();
+            Scenes.Obj("Purchaser", subscription).AddComponent<Purchaser>();
+            Scenes.Obj("DecideLaterManager", managers).AddComponent<DecideLaterManager>();
+            Scenes.Obj("SpecialContentManager", managers).AddComponent<SpecialContentManager>();
+            Scenes.Obj("HiddenPicturesLocalizationManager", managers).AddComponent<HiddenPicturesLocalizationManager>();
         }
     }
 }

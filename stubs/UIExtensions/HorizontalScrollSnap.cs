@@ -21,7 +21,7 @@ namespace UnityEngine.UI.Extensions
         // A drag shorter than FastSwipeTime seconds that moves the pointer more than
         // FastSwipeThreshold pixels turns one page.
         public int FastSwipeThreshold = 100;
-        public float FastSwipeTime = 0.3f;
+        public float FastSwipeTime = 1f;
 
         protected Transform _screensContainer;
         protected int _screens;

@@ -261,6 +261,7 @@ namespace UnityEngine
         {
             AssetBundle.UnloadAllAssetBundles(true);
             GUI.lastLabel = null;
+            Random.InitState(12345);
         }
     }
 }

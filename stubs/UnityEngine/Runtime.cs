@@ -227,29 +227,26 @@ namespace UnityEngine
         }
 
         /// <summary>Active objects of the loaded scenes (DontDestroyOnLoad last), depth first.</summary>
-        internal static IEnumerable<GameObject> ActiveTree()
+        internal static List<GameObject> ActiveTree()
         {
-            var scenes = new List<SceneData>(loaded) { dontDestroy };
-            foreach (SceneData s in scenes)
-                foreach (GameObject root in s.roots.ToArray())
-                    foreach (GameObject go in Below(root))
-                        yield return go;
+            var list = new List<GameObject>();
+            foreach (SceneData s in loaded) foreach (GameObject root in s.roots) AddActive(root, list);
+            foreach (GameObject root in dontDestroy.roots) AddActive(root, list);
+            return list;
         }
 
-        static IEnumerable<GameObject> Below(GameObject go)
+        static void AddActive(GameObject go, List<GameObject> list)
         {
-            if (!go.m_Active || go.destroyed) yield break;
-            yield return go;
-            foreach (Transform t in go.m_Transform.children.ToArray())
-                foreach (GameObject g in Below(t.gameObject))
-                    yield return g;
+            if (!go.m_Active || go.destroyed) return;
+            list.Add(go);
+            foreach (Transform t in go.m_Transform.children) AddActive(t.gameObject, list);
         }
 
         static List<MonoBehaviour> Behaviours()
         {
             var list = new List<MonoBehaviour>();
             foreach (GameObject go in ActiveTree())
-                if (go.live)
+                if (!go.root.scene.building)
                     foreach (Component c in go.components)
                         if (c is MonoBehaviour mb) list.Add(mb);
             return list;
@@ -378,11 +375,12 @@ namespace UnityEngine
                 case WaitForSeconds w: return clock + 1e-5 >= c.until;
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
+                case CustomYieldInstruction y: return !y.keepWaiting;
                 default: return true;
             }
         }
 
-        /// <summary>Runs a coroutine up to its next wait; a yielded IEnumerator runs nested, its parent goes on when it ends.</summary>
+        /// <summary>Runs a coroutine up to its next wait; a yielded IEnumerator runs nested, its parent goes on at once when it ends.</summary>
         internal static void Advance(Coroutine c)
         {
             while (!c.done)
@@ -401,7 +399,7 @@ namespace UnityEngine
                     return;
                 }
                 object y = e.Current;
-                if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
+                if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { c.stack.Push(nested); continue; }
                 c.wait = y;
                 c.waitFrame = frameCount;
                 if (y is WaitForSeconds w) c.until = clock + w.seconds;
@@ -441,7 +439,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    /// <summary>Waits while keepWaiting is true (it is an IEnumerator, as in Unity).</summary>
+    /// <summary>Waits while keepWaiting is true, checked from the next frame on (as a real download would take at least a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
