@@ -64,12 +64,13 @@ namespace DG.Tweening
         }
     }
 
+    /// <summary>Control. As in DOTween, a null tween is ignored (IsPlaying answers false).</summary>
     public static class TweenExtensions
     {
         /// <summary>Stops at once; pending callbacks never run unless complete is true.</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
-            t.DoKill(complete);
+            if (t != null) t.DoKill(complete);
         }
 
         public static T Pause<T>(this T t) where T : Tween
@@ -78,6 +79,7 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>Resumes a paused tween; a killed one stays dead.</summary>
         public static T Play<T>(this T t) where T : Tween
         {
             if (t != null) t.paused = false;
@@ -87,13 +89,13 @@ namespace DG.Tweening
         /// <summary>Plays again from 0; safe from inside the tween's own callback.</summary>
         public static void Restart(this Tween t)
         {
-            t.DoRestart();
+            if (t != null) t.DoRestart();
         }
 
-        /// <summary>False once killed, which includes finishing.</summary>
+        /// <summary>False when paused or killed, which includes having finished.</summary>
         public static bool IsPlaying(this Tween t)
         {
-            return !t.killed && !t.paused;
+            return t != null && !t.killed && !t.paused;
         }
     }
 

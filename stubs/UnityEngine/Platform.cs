@@ -61,7 +61,8 @@ namespace UnityEngine
     public class Input
     {
         public static bool multiTouchEnabled { get; set; } = true;
-        public static int touchCount => Runtime.frameTouches.Length;
+        /// <summary>One touch at most while multiTouchEnabled is false, as on a device.</summary>
+        public static int touchCount => multiTouchEnabled ? Runtime.frameTouches.Length : System.Math.Min(1, Runtime.frameTouches.Length);
         public static Touch GetTouch(int index) => Runtime.frameTouches[index];
         public static bool GetKeyDown(KeyCode key) => Runtime.frameKeys.Contains(key);
         public static bool GetMouseButtonDown(int button) => button == 0 && Runtime.frameMouseDown;

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         internal static double clock, levelLoadClock;
         internal static int frameCount;
-        internal static bool inFrame;
 
         internal static readonly List<SceneData> loaded = new List<SceneData>();
         internal static SceneData dontDestroy = new SceneData("DontDestroyOnLoad", "DontDestroyOnLoad", -1);
@@ -113,7 +112,7 @@ namespace UnityEngine
 
         internal static void LogException(Exception e) => Log(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 
-        // ---- input for the next frame ----
+        // ---- input for the next frame: Step() takes it for its frame and clears it ----
         public static readonly List<Touch> touches = new List<Touch>();
         public static bool mouseDown, mouseUp;
         public static Vector3 mousePosition;
@@ -146,7 +145,6 @@ namespace UnityEngine
         /// </summary>
         public static void Step()
         {
-            inFrame = true;
             frameCount++;
             try
             {
@@ -172,7 +170,6 @@ namespace UnityEngine
             finally
             {
                 clock += frameTime;
-                inFrame = false;
             }
         }
 
@@ -195,7 +192,6 @@ namespace UnityEngine
             SceneManager.ops.Clear();
             clock = levelLoadClock = 0;
             frameCount = 0;
-            inFrame = false;
             touches.Clear();
             pendingKeys.Clear();
             frameKeys.Clear();

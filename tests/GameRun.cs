@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the game as the host starts it: a fresh data folder, the server stand-in, the
+/// scenes registered, the first scene (or another, as --scene) loaded. Tests drive it with the
+/// host's typed commands and read the engine's log.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    private readonly ContentServer server;
+    public readonly string dataDir;
+
+    public GameRun(string scene = null, Action<string> beforeStart = null)
+    {
+        UnityPurchasing.TestStore.SetPaid(null);
+        dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dataDir);
+        Runtime.output = TextWriter.Null;
+        Runtime.platform = RuntimePlatform.Android;
+        Runtime.version = "1.0.0";
+        Runtime.Configure(dataDir, Host.Program.FindStreamingAssets());
+        Runtime.Reset();
+        beforeStart?.Invoke(dataDir);
+        server = Host.Program.Start(Host.Program.FindStreamingAssets(), dataDir, scene);
+    }
+
+    /// <summary>Runs typed commands as a user would type them into the host.</summary>
+    public void Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Host.Program.Command(command);
+            Runtime.Step();
+        }
+    }
+
+    public bool Logged(string text) => Runtime.logLines.Any(l => l.Contains(text));
+
+    public static GameObject Find(string name) => GameObject.Find(name);
+
+    public void Dispose()
+    {
+        Runtime.Reset();
+        server.Dispose();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+}
