@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -109,13 +108,15 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();
-            Collect(this, list);
+            Collect(this, list, true);
             return list.ToArray();
         }
 
-        static void Collect<T>(GameObject go, List<T> list)
+        // Inactive children are skipped; the object asked is searched whatever its own state, so
+        // a hidden panel can set up its children before it shows.
+        static void Collect<T>(GameObject go, List<T> list, bool first = false)
         {
-            if (!go.activeInHierarchy) return;
+            if (!first && !go.activeSelf) return;
             foreach (Component c in go.components)
                 if (c is T t) list.Add(t);
             foreach (Transform child in go.m_Transform.children) Collect(child.gameObject, list);

@@ -198,6 +198,7 @@ namespace UnityEngine
             frameTouches = new Touch[0];
             mouseDown = mouseUp = frameMouseDown = frameMouseUp = mouseHeld = false;
             mousePosition = Vector3.zero;
+            Input.multiTouchEnabled = true;
             resourceCache.Clear();
             Camera.ResetMain();
             logLines.Clear();
