@@ -110,6 +110,7 @@ namespace Host
                     break;
                 }
                 case "swipe": Swipe(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4]))); break;
+                case "pinch": Pinch(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]), Number(words[4])); break;
                 case "type":
                 {
                     string path = words[1];
@@ -176,6 +177,8 @@ namespace Host
             Touch(position, Vector2.zero, TouchPhase.Began);
             Runtime.mouseDown = true;
             Runtime.Step();
+            // A tapped button is clicked while the finger is still down (its handler may read the touch).
+            if (target != null && target.GetComponent<Button>() != null) Runtime.Click(target);
             Touch(position, Vector2.zero, TouchPhase.Ended);
             Runtime.mouseUp = true;
         }
@@ -198,6 +201,21 @@ namespace Host
             }
             Touch(to, Vector2.zero, TouchPhase.Ended);
             Runtime.mouseUp = true;
+        }
+
+        // Two fingers either side of a point, their distance going from one value to the other over a few frames.
+        static void Pinch(Vector2 centre, float from, float to)
+        {
+            const int steps = 5;
+            for (int i = 0; i <= steps + 1; i++)
+            {
+                float half = Mathf.Lerp(from, to, Math.Min(i, steps) / (float)steps) / 2, delta = i == 0 || i > steps ? 0 : (to - from) / steps / 2;
+                TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+                Runtime.touches.Clear();
+                Runtime.touches.Add(new Touch { position = centre - new Vector2(half, 0), deltaPosition = new Vector2(-delta, 0), phase = phase, fingerId = 0 });
+                Runtime.touches.Add(new Touch { position = centre + new Vector2(half, 0), deltaPosition = new Vector2(delta, 0), phase = phase, fingerId = 1 });
+                if (i <= steps) Runtime.Step();
+            }
         }
 
         static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)

@@ -20,6 +20,8 @@ public sealed class GameRun : IDisposable
     public GameRun(string scene = null, Action<string> beforeStart = null)
     {
         UnityPurchasing.TestStore.SetPaid(null);
+        // A new app process: the store the last run's Purchaser kept in its static field goes.
+        typeof(Purchaser).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataDir);
         Runtime.output = TextWriter.Null;

@@ -57,7 +57,7 @@ namespace UnityEngine
                         if (p.Length != 5) throw Bad(source, i, lines[i]);
                         float sw = Num(p[2]), sh = Num(p[3]);
                         int count = (int)Num(p[4]);
-                        bundle.Add(n, true, () => Enumerable.Range(0, count).Select(k => (Object)Runtime.BlankSprite(n + "_" + k, sw, sh)).ToArray());
+                        bundle.Add(n, true, () => Enumerable.Range(0, count).Select(k => (Object)Runtime.BlankSprite(count == 1 ? n : n + "_" + k, sw, sh)).ToArray());
                         break;
                     case "manifest":
                         if (p.Length != 3) throw Bad(source, i, lines[i]);
