@@ -65,6 +65,7 @@ namespace Host
                 Runtime.RegisterScene("Boot", SplashScene.Managers);
                 SceneManager.LoadScene("Boot");
                 Runtime.Step();
+                Runtime.Step(); // the store answers Initialize on the next frame, as it has by the splash's end
                 SceneManager.LoadScene(scene);
             }
             Runtime.Step();

@@ -1,4 +1,3 @@
-using System.Linq;
 using GalraNix;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -33,7 +32,7 @@ public class ServicesTests
             Assert.True(game.Logged("subscription_failed {\"reason\": \"PaymentDeclined\"}"));
             Assert.False(AsyncProcessLoadingScreen.isProcessing);
             Assert.Equal(UserManager.State.DECIDE_LATER, UserManager.GetInstance().GetState());
-            Assert.Equal("$4.99", SubscriptionManager.GetInstance().GetPrice(HighlightsAbTest.GetInstance().GetProductId()));
+            Assert.Equal("then $4.99 a month", GameObject.Find("ConversionWorld(Clone)/Dialog/PriceItemAndroid/Text").GetComponent<Text>().text);
         }
     }
 
@@ -133,6 +132,21 @@ public class ServicesTests
             Assert.False(game.Logged("Quit"));
             game.Do("key escape");
             Assert.True(game.Logged("Quit"));
+        }
+    }
+
+    // Job 17 (win screen): back does nothing until the Home button shows, then goes home.
+    [Fact]
+    public void WinScreenBackGoesHomeOnceTheButtonsShow()
+    {
+        using (var game = Puzzle.Open())
+        {
+            Puzzle.FindAll(game);
+            for (int i = 0; i < 300 && !Loaded("WinScreen"); i++) game.Do("wait 0");
+            game.Do("key escape", "wait 1");
+            Assert.True(Loaded("WinScreen"));
+            game.Do("wait 15", "key escape", "wait 3");
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         }
     }
 
