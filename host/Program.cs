@@ -24,7 +24,9 @@ namespace Host
             {
                 if (args[i] == "--scene") scene = args[i + 1];
                 else if (args[i] == "--data") dataDir = Path.GetFullPath(args[i + 1]);
-                else { Console.Error.WriteLine("usage: Host [--scene NAME] [--data DIR]"); return 2; }
+                else if (args[i] == "--version") Runtime.version = args[i + 1];
+                else if (args[i] == "--platform") Runtime.platform = Enum.Parse<RuntimePlatform>(args[i + 1]);
+                else { Console.Error.WriteLine("usage: Host [--scene NAME] [--data DIR] [--version V] [--platform Android|IPhonePlayer|OSXPlayer]"); return 2; }
             }
             string streamingAssets = FindStreamingAssets();
             if (streamingAssets == null) { Console.Error.WriteLine("StreamingAssets/ not found"); return 1; }
