@@ -133,17 +133,15 @@ namespace Host
                     break;
                 }
                 case "scene":
-                    foreach (string path in ScenePaths)
-                        if (SceneManager.GetSceneByName(path).isLoaded)
-                            Console.WriteLine(path + (SceneManager.GetActiveScene().path == path ? " (active)" : ""));
+                    for (int i = 0; i < SceneManager.sceneCount; i++)
+                    {
+                        Scene loaded = SceneManager.GetSceneAt(i);
+                        Console.WriteLine(loaded.path + (SceneManager.GetActiveScene().path == loaded.path ? " (active)" : ""));
+                    }
                     break;
                 default: throw new ArgumentException("unknown command " + words[0]);
             }
         }
-
-        // The scenes Scenes.RegisterAll registers, in build order.
-        static readonly string[] ScenePaths = { "Scenes/Splash", "Scenes/Menu", "Scenes/HiddenPictures", "Scenes/WinScreen",
-            "Scenes/DailyChallenges", "Scenes/SecretRoom", "Scenes/Settings", "Scenes/ParentPage", "ForceUpdate", "Scenes/OfferScreen", "Scenes/Racer" };
 
         static float Number(string word)
         {

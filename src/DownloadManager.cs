@@ -73,22 +73,17 @@ public class DownloadManager
     /// </summary>
     public WWW DownloadWeekBundleNoCallbacks(int weekIndex)
     {
-        string downloadedPath = DownloadUtils.GetWeekPathInDocuments(weekIndex);
-        if (File.Exists(downloadedPath))
-        {
-            return Wait(new WWW("file://" + downloadedPath));
-        }
-        return Wait(new WWW(DownloadUtils.GetWeekPathInStreamingAssets(weekIndex)));
+        return Load(DownloadUtils.GetWeekPathInDocuments(weekIndex), DownloadUtils.GetWeekPathInStreamingAssets(weekIndex));
     }
 
     public WWW DownloadWorldBundleNoCallbacks(int worldIndex)
     {
-        string downloadedPath = DownloadUtils.GetWorldPathInDocuments(worldIndex);
-        if (File.Exists(downloadedPath))
-        {
-            return Wait(new WWW("file://" + downloadedPath));
-        }
-        return Wait(new WWW(DownloadUtils.GetWorldPathInStreamingAssets(worldIndex)));
+        return Load(DownloadUtils.GetWorldPathInDocuments(worldIndex), DownloadUtils.GetWorldPathInStreamingAssets(worldIndex));
+    }
+
+    private static WWW Load(string downloadedPath, string streamingAssetsPath)
+    {
+        return Wait(new WWW(File.Exists(downloadedPath) ? "file://" + downloadedPath : streamingAssetsPath));
     }
 
     private static WWW Wait(WWW www)

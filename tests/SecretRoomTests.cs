@@ -44,7 +44,7 @@ public class SecretRoomTests
             Assert.False(CustomGlobals.Configuration.DEBUG_GetRacersLockStatus());
             Assert.Equal(1, Runtime.logLines.Count(l => l == "Quit"));
             game.Do("type InputPassword " + Host.SecretRoomScene.Password, "click ButtonInputPassword", "click ForceCohortButton");
-            CustomPlayerPrefs.SetString("USER_STATE", "PAYING");
+            UserManager.GetInstance().SetState(UserManager.State.PAYING);
             game.Do("type ForceCohortSelector z", "click ResetAndForceCohortButton");
             Assert.True(game.Logged("Alert: Cohort Z is invalid"));
             Assert.True(UserManager.GetInstance().IsUnset());

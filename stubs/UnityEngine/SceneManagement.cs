@@ -47,6 +47,10 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => new Scene { data = Runtime.ActiveScene };
 
+        public static int sceneCount => Runtime.loaded.Count;
+
+        public static Scene GetSceneAt(int index) => new Scene { data = Runtime.loaded[index] };
+
         public static Scene GetSceneByName(string name) => new Scene { data = Runtime.loaded.Find(s => s.name == name || s.path == name) };
 
         public static void LoadScene(string sceneName) => Request(Index(sceneName), LoadSceneMode.Single, null);
