@@ -11,29 +11,29 @@ namespace Host
 {
     /// <summary>
     /// The Unity player's part: starts the server stand-in, configures the engine stand-in, loads
-    /// the first scene (or --scene NAME, as the editor's play button: no check is passed) and runs
-    /// frames while it reads typed commands from standard input.
+    /// the first scene, as a device does, and runs frames while it reads typed commands from
+    /// standard input.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            string scene = null;
             string dataDir = Path.Combine(Directory.GetCurrentDirectory(), "data");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
-                if (args[i] == "--scene") scene = args[i + 1];
-                else if (args[i] == "--data") dataDir = Path.GetFullPath(args[i + 1]);
+                if (args[i] == "--data") dataDir = Path.GetFullPath(args[i + 1]);
                 else if (args[i] == "--version") Runtime.version = args[i + 1];
                 else if (args[i] == "--platform") Runtime.platform = Enum.Parse<RuntimePlatform>(args[i + 1]);
-                else { Console.Error.WriteLine("usage: Host [--scene NAME] [--data DIR] [--version V] [--platform Android|IPhonePlayer|OSXPlayer]"); return 2; }
+                else { Console.Error.WriteLine("usage: Host [--data DIR] [--version V] [--platform Android|IPhonePlayer|OSXPlayer]"); return 2; }
             }
             string streamingAssets = FindStreamingAssets();
             if (streamingAssets == null) { Console.Error.WriteLine("StreamingAssets/ not found"); return 1; }
             Directory.CreateDirectory(dataDir);
 
-            using (ContentServer server = Start(streamingAssets, dataDir, scene))
+            using (ContentServer server = Start(streamingAssets, dataDir))
             {
+                SceneManager.LoadScene(0);
+                Runtime.Step();
                 string line;
                 while ((line = Console.In.ReadLine()) != null)
                 {
@@ -51,26 +51,15 @@ namespace Host
 
         /// <summary>
         /// Starts the server stand-in, points the address setting and the engine at it and at the
-        /// data folder, registers the scenes and loads the first one (or, for --scene, the
-        /// managers' boot scene and then that scene). The caller disposes the server.
+        /// data folder and registers the scenes. The caller loads the first one and disposes the server.
         /// </summary>
-        public static ContentServer Start(string streamingAssets, string dataDir, string scene)
+        public static ContentServer Start(string streamingAssets, string dataDir)
         {
             ContentServer server = new ContentServer(Path.Combine(streamingAssets, "Server"));
             server.Start();
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.BaseUrl);
             Runtime.Configure(dataDir, streamingAssets);
             Scenes.RegisterAll();
-            if (scene == null) SceneManager.LoadScene(0);
-            else
-            {
-                Runtime.RegisterScene("Boot", SplashScene.Managers);
-                SceneManager.LoadScene("Boot");
-                Runtime.Step();
-                Runtime.Step(); // the store answers Initialize on the next frame, as it has by the splash's end
-                SceneManager.LoadScene(scene);
-            }
-            Runtime.Step();
             return server;
         }
 

@@ -3,14 +3,15 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// One run of the game as the host starts it: a fresh data folder, the server stand-in, the
-/// scenes registered, the first scene (or another, as --scene) loaded. Tests drive it with the
-/// host's typed commands and read the engine's log.
+/// scenes registered, the first scene loaded, or a later one after the managers' boot scene,
+/// with the state the test set. Tests drive it with the host's typed commands and read the engine's log.
 /// </summary>
 public sealed class GameRun : IDisposable
 {
@@ -30,7 +31,17 @@ public sealed class GameRun : IDisposable
         Runtime.Configure(dataDir, Host.Program.FindStreamingAssets());
         Runtime.Reset();
         beforeStart?.Invoke(dataDir);
-        server = Host.Program.Start(Host.Program.FindStreamingAssets(), dataDir, scene);
+        server = Host.Program.Start(Host.Program.FindStreamingAssets(), dataDir);
+        if (scene == null) SceneManager.LoadScene(0);
+        else
+        {
+            Runtime.RegisterScene("Boot", Host.SplashScene.Managers);
+            SceneManager.LoadScene("Boot");
+            Runtime.Step();
+            Runtime.Step(); // the store answers Initialize on the next frame, as it has by the splash's end
+            SceneManager.LoadScene(scene);
+        }
+        Runtime.Step();
     }
 
     /// <summary>Runs typed commands as a user would type them into the host.</summary>

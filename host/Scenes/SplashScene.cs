@@ -32,7 +32,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The managers that live across scenes. A start at another scene (--scene) builds them
+        /// The managers that live across scenes. The tests that begin at a later scene build them
         /// first, in a boot scene of their own, as the splash would have.
         /// </summary>
         public static void Managers()
