@@ -43,7 +43,7 @@ public class CharacterMessagesManager : MonoBehaviour
 
     public string GetLevelUpMessage()
     {
-        return LocalizationHelper.GetLocalizedStringWithPlaceholder("levelUpMessage", StarSystemHelper.GetLevelFromStars(StarSystemHelper.GetTotalNumberOfStars()).ToString());
+        return LocalizationHelper.GetLocalizedStringWithPlaceholder("levelUpMessage", StarSystemHelper.GetLevelFromStars(StarSystemHelper.GetTotalNumberOfStars() - StarSystemHelper.GetDecideLaterNumberOfStars()).ToString());
     }
 
     public string GetBarFillMessage()

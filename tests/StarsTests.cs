@@ -36,6 +36,23 @@ public class StarsTests
         Assert.True(StarSystemHelper.GetStarsForLevel(level) <= stars);
     }
 
+    // The level-up message names the counter's level: decide-later stars are left out of both.
+    [Fact]
+    public void LevelUpMessageLeavesOutDecideLaterStarsAsTheCounterDoes()
+    {
+        using (var game = new GameRun("Scenes/Menu", d =>
+        {
+            CustomPlayerPrefs.SetInt("total_number_of_stars", 30);
+            CustomPlayerPrefs.SetInt("decide_later_number_of_stars", 23);
+            StartUpTests.Kept(UserManager.State.PAYING);
+        }))
+        {
+            game.Do("wait 3");
+            Assert.Equal("starcounter_lv2", StarCounter.GetInstance().avatar.sprite.name);
+            Assert.Equal("You reached level 2!", CharacterMessagesManager.GetInstance().GetLevelUpMessage());
+        }
+    }
+
     // Each entry is exercise, week, stars.
     [Theory]
     [InlineData(0, false, new[] { 6, 0, 3, 1, 1, 3 })]              // racer 0 never unlocks

@@ -9,7 +9,7 @@ public class WorldStatsTests
 
     // Job 10: behind the purchase check (an unpaid user) no world shows stats; a kept subscriber
     // in segment E gets them per world: average stars over played puzzles, the best time, the
-    // count played; a world with none played reads N/A.
+    // count played (whole minutes); a world with none played reads N/A.
     [Fact]
     public void StatsHiddenForAnUnpaidUserAndCountedPerWorldForASubscriber()
     {
@@ -23,7 +23,7 @@ public class WorldStatsTests
             using (var game = DailyChallengesTests.Menu("E", UserManager.State.PAYING, () =>
             {
                 StarSystemHelper.SetCollectedStarsForHiddenPictures(1, 1, 3);
-                StarSystemHelper.SetBestTimeForHiddenPictures(1, 1, 75);
+                StarSystemHelper.SetBestTimeForHiddenPictures(1, 1, 102.5f);
                 StarSystemHelper.SetCollectedStarsForHiddenPictures(2, 4, 2);
                 StarSystemHelper.SetBestTimeForHiddenPictures(2, 4, 3725);
             }))
@@ -31,7 +31,7 @@ public class WorldStatsTests
                 game.Do("wait 3");
                 World[] worlds = MainMenuController.GetInstance().worlds;
                 WorldStats first = worlds[1].GetComponentInChildren<WorldStats>(), second = worlds[2].GetComponentInChildren<WorldStats>();
-                Assert.Equal(new[] { "2.50", "01:15", "2" }, new[] { Value(first, "AverageStars"), Value(first, "BestTime"), Value(first, "PuzzlesPlayed") });
+                Assert.Equal(new[] { "2.50", "01:42", "2" }, new[] { Value(first, "AverageStars"), Value(first, "BestTime"), Value(first, "PuzzlesPlayed") });
                 Assert.Equal(new[] { "N/A", "N/A", "0" }, new[] { Value(second, "AverageStars"), Value(second, "BestTime"), Value(second, "PuzzlesPlayed") });
                 Assert.False(MenuTests.Failed(game));
             }
