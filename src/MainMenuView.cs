@@ -39,6 +39,7 @@ public class MainMenuView : MonoBehaviour
 
 	private CustomHorizontalScrollSnap horizontalScrollSnap;
 	private SkeletonGraphic seasonalAnimation;
+	private bool seasonalAnimationTapped = false;
 
     public MainMenuController mainMenuController;
 
@@ -364,11 +365,12 @@ public class MainMenuView : MonoBehaviour
 
     void OnSeasonalAnimationTapEvent()
     {
+        if (seasonalAnimationTapped) return;
+        seasonalAnimationTapped = true;
         SoundManager.GetInstance().Play("Puzzle Race Reveal");
 
 		seasonalAnimation.AnimationState.SetAnimation(0, "tap", false);
-		// This Complete handler is added on every call; it hides the skeleton only after the "tap"
-		// animation, not after a shake.
+		// This Complete handler hides the skeleton only after the "tap" animation, not after a shake.
 		seasonalAnimation.AnimationState.Complete += delegate (TrackEntry trackEntry)
 		{
             if(trackEntry.animation.name == "tap")
