@@ -42,5 +42,6 @@ public class AsyncProcessLoadingScreen : LoadingScreen
 	}
 
 	public void SetMessage(string message) {
+		transform.Find("Canvas").Find("Panel").Find("Label").GetComponent<Text>().text = message;
 	}
 }

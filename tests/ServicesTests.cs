@@ -31,6 +31,7 @@ public class ServicesTests
             game.Do("wait 1");
             Assert.True(game.Logged("subscription_failed {\"reason\": \"PaymentDeclined\"}"));
             Assert.False(AsyncProcessLoadingScreen.isProcessing);
+            Assert.Equal("Subscribing", GameObject.Find("AsyncProcessLoadingScreen(Clone)/Canvas/Panel/Label").GetComponent<Text>().text);
             Assert.Equal(UserManager.State.DECIDE_LATER, UserManager.GetInstance().GetState());
             Assert.Equal("then $4.99 a month", GameObject.Find("ConversionWorld(Clone)/Dialog/PriceItemAndroid/Text").GetComponent<Text>().text);
         }
