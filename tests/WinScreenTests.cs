@@ -67,6 +67,7 @@ public class WinScreenTests
             var seen = Watch(game);
             Assert.True(StarSystemHelper.GetSuperChallengeUnlockFlag(1));
             Assert.True(seen["Stars/Star1/Fill"] < seen["SuperChallengePopup"] && seen["SuperChallengePopup"] < seen["Buttons"]);
+            Assert.Equal("Super Challenge unlocked!", GameObject.Find("SuperChallengePopup/Title").GetComponent<UnityEngine.UI.Text>().text);
 
             game.Do("click PlaySuperChallengeButton", "wait 3");
             Assert.Equal(6, HiddenPicturesManager.currentExerciseIndex);

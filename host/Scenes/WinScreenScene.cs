@@ -76,8 +76,8 @@ namespace Host
             starCounter.whiteOverlay.color = new Color(1, 1, 1, 0);
             starCounter.atlas = new SpriteAtlas();
 
-            Popup("SuperChallengePopup", foreground, "super_challenge_unlocked_title", "super_challenge_unlocked_subtitle", "PlaySuperChallengeButton", layer.PlaySuperChallengeCallback);
-            Popup("RacerPopup", foreground, "racer_unlocked_title", "racer_unlocked_subtitle", "PlayRacerButton", layer.PlayRacerCallback);
+            Popup("SuperChallengePopup", foreground, "superChallengeUnlockTitle", "unlockPopupSubtitle", "PlaySuperChallengeButton", layer.PlaySuperChallengeCallback);
+            Popup("RacerPopup", foreground, "racerUnlockTitle", "unlockPopupSubtitle", "PlayRacerButton", layer.PlayRacerCallback);
 
             GameObject racerScore = Scenes.Obj("RacerScore", foreground);
             Scenes.Label("Text", racerScore, "");
