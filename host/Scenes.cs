@@ -39,6 +39,14 @@ namespace Host
             return label;
         }
 
+        /// <summary>A label whose text is a key of the localization file, translated by LocalizableLabel when it wakes.</summary>
+        public static Text LocalizedLabel(string name, GameObject parent, string key)
+        {
+            Text label = Label(name, parent, key);
+            label.gameObject.AddComponent<LocalizableLabel>();
+            return label;
+        }
+
         public static Button Button(string name, GameObject parent, UnityAction onClick)
         {
             Button button = Obj(name, parent).AddComponent<Button>();

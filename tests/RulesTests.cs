@@ -251,6 +251,27 @@ public class RulesTests
         }
     }
 
+    // A scene's fixed label shows the device language's text (the helper's cached file is
+    // dropped before and after, so this run and the next ones load their own language).
+    [Fact]
+    public void SceneLabelsShowTheDeviceLanguage()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        FieldInfo file = typeof(LocalizationHelper).GetField("localizationFile", BindingFlags.NonPublic | BindingFlags.Static);
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("es-ES");
+            file.SetValue(null, string.Empty);
+            using (var game = new GameRun("Scenes/Settings"))
+                Assert.Equal("Ajustes", GameObject.Find("AppSettingsLayer/Canvas/Panel/Title").GetComponent<UnityEngine.UI.Text>().text);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            file.SetValue(null, string.Empty);
+        }
+    }
+
     class Recorder : Observer
     {
         readonly System.Collections.Generic.List<int> calls;

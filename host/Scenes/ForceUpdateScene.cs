@@ -11,7 +11,7 @@ namespace Host
             {
                 ForceUpdateManager manager = Scenes.Obj("ForceUpdateManager").AddComponent<ForceUpdateManager>();
                 GameObject panel = Scenes.Obj("Panel", Scenes.Obj("Canvas"));
-                Scenes.Label("Message", panel, "A new version is available. Please update.");
+                Scenes.LocalizedLabel("Message", panel, "forceUpdateMessage");
                 Scenes.Button("UpdateButton", panel, manager.UpdateButton);
             });
         }

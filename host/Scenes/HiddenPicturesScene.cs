@@ -120,7 +120,7 @@ namespace Host
 
             GameObject pausePanel = Rect("PausePanel", canvas, 0, 0, 1024, 768);
             pausePanel.AddComponent<PausePanel>();
-            Scenes.Label("Title", pausePanel, "Paused");
+            Scenes.LocalizedLabel("Title", pausePanel, "pauseTitle");
             Scenes.Button("ResumeButton", pausePanel, layer.UnpauseButtonCallback).gameObject.AddComponent<OrientableButton>();
             Scenes.Button("QuitButton", pausePanel, layer.HomeButtonCallback);
 

@@ -95,7 +95,7 @@ namespace Host
             view.blockTouchLayer = Blocker("BlockTouchLayer", canvas);
 
             GameObject failPopup = Scenes.Obj("SuperChallengeFailPopup", canvas);
-            Scenes.Label("Message", failPopup, "Play all five puzzles of the week with stars to unlock the super challenge!");
+            Scenes.LocalizedLabel("Message", failPopup, "superChallengeFailMessage");
             Scenes.Button("CloseButton", failPopup, controller.SuperChallengeFailPopupCloseButtonCallback);
             view.superChallengeFailPopup = failPopup;
 
@@ -180,7 +180,7 @@ namespace Host
             GameObject root = Scenes.Obj("EmailPopup", parent);
             EmailPopup popup = root.AddComponent<EmailPopup>();
             popup.mainPanel = Scenes.Obj("MainPanel", root);
-            Scenes.Label("Title", popup.mainPanel, "Enter a grown-up's e-mail to unlock the bonus puzzles");
+            Scenes.LocalizedLabel("Title", popup.mainPanel, "emailPopupTitle");
             InputField input = Scenes.Input("EmailInput", popup.mainPanel);
             popup.emailText = Scenes.Label("Text", input.gameObject, "");
             // The input field draws its text in this child, which SubmitEmail reads.
@@ -278,8 +278,8 @@ namespace Host
                 GameObject countdown = Scenes.Obj("Countdown", root);
                 countdown.AddComponent<Image>();
                 Scenes.Label("Days", countdown, "");
-                Scenes.Label("DaysLabel", countdown, "days");
-                Scenes.Label("Message", root, "until the next week");
+                Scenes.LocalizedLabel("DaysLabel", countdown, "countdownDays");
+                Scenes.LocalizedLabel("Message", root, "countdownMessage");
                 return root;
             }
 
@@ -290,7 +290,7 @@ namespace Host
                 root.AddComponent<Image>();
                 Button button = Scenes.Button("SubscribeWeekButton", root, fake.SubscribeButtonCallback);
                 button.gameObject.AddComponent<Image>();
-                Scenes.Label("Text", button.gameObject, "Subscribe to unlock new puzzles every week");
+                Scenes.LocalizedLabel("Text", button.gameObject, "character_conversion_message");
                 return root;
             }
 
@@ -423,7 +423,7 @@ namespace Host
                 GameObject weekObject = Scenes.Obj("EmailWeek", content);
                 weekObject.AddComponent<Image>();
                 EmailWeek week = weekObject.AddComponent<EmailWeek>();
-                Scenes.Label("Title", weekObject, "Bonus puzzles");
+                Scenes.LocalizedLabel("Title", weekObject, "bonusPuzzlesTitle");
                 Scenes.Obj("Pattern1", weekObject).AddComponent<Image>();
                 Hidden(Scenes.Obj("ThumbnailsContainer", weekObject));
                 Scenes.Obj("Thumbnails", weekObject.transform.Find("ThumbnailsContainer").gameObject);
@@ -454,14 +454,14 @@ namespace Host
             conversion.priceItemAndroid = Scenes.Obj("PriceItemAndroid", dialog).transform;
             Scenes.Label("Text", conversion.priceItemAndroid.gameObject, "then $1 a month");
             Button subscribe = Scenes.Button("SubscribeButton", dialog, conversion.SubscribeButtonCallback);
-            Scenes.Label("Text", subscribe.gameObject, "Start free trial");
+            Scenes.LocalizedLabel("Text", subscribe.gameObject, "startFreeTrial");
             Button restore = Scenes.Button("RestorePurchaseButton", dialog, conversion.RestoreButtonCallback);
-            Scenes.Label("Text", restore.gameObject, "Restore purchases");
+            Scenes.LocalizedLabel("Text", restore.gameObject, "restorePurchases");
             GameObject terms = Scenes.Obj("TermsAndConditions", root);
             conversion.termsAndConditionsReference = terms.transform;
             TermsOfService termsOfService = terms.AddComponent<TermsOfService>();
             terms.AddComponent<Button>().onClick.AddListener(termsOfService.TermsOfServiceCallback);
-            Scenes.Label("Text", terms, "Terms of service");
+            Scenes.LocalizedLabel("Text", terms, "termsOfService");
             return root;
         }
 

@@ -11,7 +11,7 @@ namespace Host
             {
                 ParentPageLayer layer = Scenes.Obj("ParentPageLayer").AddComponent<ParentPageLayer>();
                 GameObject panel = Scenes.Obj("Panel", Scenes.Obj("Canvas", layer.gameObject));
-                Scenes.Label("Title", panel, "For parents");
+                Scenes.LocalizedLabel("Title", panel, "parentPageTitle");
                 Scenes.Button("CloseButton", panel, layer.CloseButtonCallback);
             });
         }

@@ -26,7 +26,7 @@ namespace Host
             GameObject root = Scenes.Obj(name);
             root.AddComponent<T>();
             GameObject panel = Scenes.Obj("Panel", Scenes.Obj("Canvas", root));
-            Scenes.Label("Label", panel, "Loading...");
+            Scenes.LocalizedLabel("Label", panel, "loading");
             GameObject pins = Scenes.Obj("Pins", panel);
             for (int i = 1; i <= 3; i++) Scenes.Obj("Pin" + i, pins).AddComponent<Image>();
             Scenes.Obj("RotatingWheel", panel).AddComponent<Image>();
@@ -38,7 +38,7 @@ namespace Host
             GameObject root = Scenes.Obj("ParentGate");
             ParentGateManager gate = root.AddComponent<ParentGateManager>();
             gate.panel = Panel(root);
-            Scenes.Label("Title", gate.panel, "Ask a grown-up");
+            Scenes.LocalizedLabel("Title", gate.panel, "parentGateTitle");
             gate.questionText = Scenes.Label("Question", gate.panel, "");
             gate.answerInput = Scenes.Input("AnswerInput", gate.panel);
             Scenes.Button("SubmitButton", gate.panel, gate.SubmitButtonCallback);
@@ -51,7 +51,7 @@ namespace Host
             GameObject root = Scenes.Obj("ReviewPopup");
             ReviewPopupManager popup = root.AddComponent<ReviewPopupManager>();
             popup.panel = Panel(root);
-            Scenes.Label("Message", popup.panel, "Enjoying the game? Please rate us!");
+            Scenes.LocalizedLabel("Message", popup.panel, "reviewPopupMessage");
             Scenes.Button("RateButton", popup.panel, popup.RateButtonCallback);
             Scenes.Button("CloseButton", popup.panel, popup.CloseButtonCallback);
             return root;
@@ -72,7 +72,7 @@ namespace Host
             GameObject root = Scenes.Obj("PushNotificationsPermissionsPopup");
             PushNotificationsPermissionsPopup popup = root.AddComponent<PushNotificationsPermissionsPopup>();
             GameObject panel = Scenes.Obj("Panel", Scenes.Obj("Canvas", root));
-            Scenes.Label("Message", panel, "Allow notifications to hear about new puzzles?");
+            Scenes.LocalizedLabel("Message", panel, "pushPermissionMessage");
             Scenes.Button("AcceptButton", panel, popup.AcceptButtonCallback);
             Scenes.Button("LaterButton", panel, popup.LaterButtonCallback);
             return root;

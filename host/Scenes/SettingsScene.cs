@@ -14,7 +14,7 @@ namespace Host
             {
                 AppSettingsLayer layer = Scenes.Obj("AppSettingsLayer").AddComponent<AppSettingsLayer>();
                 GameObject panel = Scenes.Obj("Panel", Scenes.Obj("Canvas", layer.gameObject));
-                Scenes.Label("Title", panel, "Settings");
+                Scenes.LocalizedLabel("Title", panel, "settingsTitle");
                 Scenes.Button("CloseButton", panel, layer.CloseButtonCallback);
                 GameObject terms = Scenes.Obj("TermsOfServiceButton", panel);
                 TermsOfService termsOfService = terms.AddComponent<TermsOfService>();
