@@ -12,11 +12,12 @@ public static class EndPoints
 	}
 
 	/// <summary>
-	/// Root of the content bucket; DownloadUtils appends "android/weeks/week9.assetbundle" etc.
+	/// Root of the content bucket, or of the test bucket beside it when the secret room's "use test
+	/// bundles" is on; DownloadUtils appends "android/weeks/week9.assetbundle" etc.
 	/// </summary>
 	public static string GetAwsS3Url()
 	{
-		return GetBaseUrl() + "bucket/";
+		return GetBaseUrl() + (CustomGlobals.Configuration.DEBUG_GetUseTestBundles() ? "test-bucket/" : "bucket/");
 	}
 
 	public static string GetConfigurationUrl()

@@ -6,16 +6,20 @@ using Xunit;
 
 public class DownloadTests
 {
-    [Fact]
-    public void DownloadButtonFetchesTheWeekAndFillsIt()
+    // The week comes from the content bucket, or from the test bucket when the secret room's
+    // "use test bundles" is on.
+    [Theory]
+    [InlineData(false, "bucket")]
+    [InlineData(true, "test-bucket")]
+    public void DownloadButtonFetchesTheWeekAndFillsIt(bool useTestBundles, string bucket)
     {
-        using (var game = new GameRun("Scenes/Menu"))
+        using (var game = new GameRun("Scenes/Menu", d => CustomGlobals.Configuration.DEBUG_SetUseTestBundles(useTestBundles)))
         {
             game.Do("wait 3");
             Week week = GameObject.Find("DownloadButton").GetComponentInParent<Week>();
             Assert.Equal(9, week.index);
             game.Do("click DownloadButton", "wait 1");
-            Assert.True(File.Exists(Path.Combine(game.dataDir, "week9.assetbundle")));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Host.Program.FindStreamingAssets(), "Server", bucket, "android/weeks/week9.assetbundle")), File.ReadAllBytes(Path.Combine(game.dataDir, "week9.assetbundle")));
             Assert.True(week.isDownloaded);
             Assert.Null(week.transform.Find("DownloadSection"));
             Assert.Equal(6, week.transform.Find("Thumbnails").childCount);
