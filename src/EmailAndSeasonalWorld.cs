@@ -5,6 +5,7 @@ using DG.Tweening;
 public class EmailAndSeasonalWorld : World {
 	public GameObject emailRacerPrefab;
 	public GameObject weekSpecialPrefab;
+	public GameObject emailWeekPrefab;
 	public GameObject bottomPanel;
 	public GameObject bottomPanelIPhoneXFixer;
 
@@ -62,6 +63,11 @@ public class EmailAndSeasonalWorld : World {
 		RacerSection racerSection = RacerSection.Create(emailRacerPrefab, emailRacerThumbnail, 0, binColor, 1);
 		racerSection.transform.SetParent(weeksContainer.transform);
 		racerSection.transform.localScale = Vector3.one;
+
+		//EMAIL WEEK
+		EmailWeek emailWeek = EmailWeek.Create(emailWeekPrefab, binColor);
+		emailWeek.transform.SetParent(weeksContainer.transform);
+		emailWeek.transform.localScale = Vector3.one;
 
 		//SPECIALS
 		int size = SpecialContentManager.GetInstance().validContent.Count;

@@ -211,12 +211,13 @@ namespace Host
         /// <summary>The prefabs a world instantiates into its weeks list, built once per scene.</summary>
         class WorldParts
         {
-            GameObject week, countdown, fakeWeek, racer, emailRacer, bottom, bottomIPhoneX, stats, exercise, special;
+            GameObject week, countdown, fakeWeek, racer, emailRacer, emailWeek, bottom, bottomIPhoneX, stats, exercise, special;
             public GameObject Week => week ?? (week = Runtime.Prefab(WeekView));
             public GameObject Countdown => countdown ?? (countdown = Runtime.Prefab(CountdownView));
             public GameObject FakeWeek => fakeWeek ?? (fakeWeek = Runtime.Prefab(FakeWeekView));
             public GameObject Racer => racer ?? (racer = Runtime.Prefab(() => RacerView<RacerSection>("RacerSection").gameObject));
             public GameObject EmailRacer => emailRacer ?? (emailRacer = Runtime.Prefab(EmailRacerView));
+            public GameObject EmailWeek => emailWeek ?? (emailWeek = Runtime.Prefab(EmailWeekView));
             public GameObject Bottom => bottom ?? (bottom = Runtime.Prefab(() => Plain("WeeksContainerBottom")));
             public GameObject BottomIPhoneX => bottomIPhoneX ?? (bottomIPhoneX = Runtime.Prefab(() => Plain("WeeksContainerBottomIPhoneX")));
             public GameObject Stats => stats ?? (stats = Runtime.Prefab(WorldStatsView));
@@ -321,6 +322,25 @@ namespace Host
                 return racer.gameObject;
             }
 
+            GameObject EmailWeekView()
+            {
+                GameObject weekObject = Scenes.Obj("EmailWeek");
+                weekObject.AddComponent<Image>();
+                EmailWeek week = weekObject.AddComponent<EmailWeek>();
+                Scenes.LocalizedLabel("Title", weekObject, "bonusPuzzlesTitle");
+                Scenes.Obj("Pattern1", weekObject).AddComponent<Image>();
+                Hidden(Scenes.Obj("ThumbnailsContainer", weekObject));
+                Scenes.Obj("Thumbnails", weekObject);
+                Scenes.Obj("DownloadSection", weekObject);
+                Scenes.Obj("Particles", weekObject).AddComponent<ParticleSystem>();
+                Button play = Scenes.Button("PlayButton", weekObject, week.PlayButtonCallback);
+                play.gameObject.AddComponent<Image>();
+                week.playButton = play.gameObject;
+                week.exerciseButtonPrefab = Exercise;
+                week.specialExerciseButtonPrefab = Special;
+                return weekObject;
+            }
+
             GameObject WorldStatsView()
             {
                 GameObject root = Scenes.Obj("WorldStats");
@@ -417,23 +437,9 @@ namespace Host
                 EmailAndSeasonalWorld world = WorldPage<EmailAndSeasonalWorld>("EmailWorld");
                 world.emailRacerPrefab = EmailRacer;
                 world.weekSpecialPrefab = Week;
+                world.emailWeekPrefab = EmailWeek;
                 world.bottomPanelIPhoneXFixer = BottomIPhoneX;
                 GameObject content = world.weeksContent;
-
-                GameObject weekObject = Scenes.Obj("EmailWeek", content);
-                weekObject.AddComponent<Image>();
-                EmailWeek week = weekObject.AddComponent<EmailWeek>();
-                Scenes.LocalizedLabel("Title", weekObject, "bonusPuzzlesTitle");
-                Scenes.Obj("Pattern1", weekObject).AddComponent<Image>();
-                Hidden(Scenes.Obj("ThumbnailsContainer", weekObject));
-                Scenes.Obj("Thumbnails", weekObject.transform.Find("ThumbnailsContainer").gameObject);
-                Scenes.Obj("DownloadSection", weekObject);
-                Scenes.Obj("Particles", weekObject).AddComponent<ParticleSystem>();
-                Button play = Scenes.Button("PlayButton", weekObject, week.PlayButtonCallback);
-                play.gameObject.AddComponent<Image>();
-                week.playButton = play.gameObject;
-                week.exerciseButtonPrefab = Exercise;
-                week.specialExerciseButtonPrefab = Special;
 
                 world.bottomPanel = Hidden(Scenes.Obj("BottomPanel", content));
                 world.bottomPanel.AddComponent<Image>();
