@@ -60,6 +60,8 @@ public class SplashScreenManager : MonoBehaviour, RemoteConfigurationDelegate, R
 			Destroy(showFPSLabel);
 		}
 
+		TrackStartEvents();
+
 		// Remote configuration starts inside the coroutine, so it runs at the same time as the
 		// logo delay instead of after it.
 		StartCoroutine(WaitForHighlightsLogo());

@@ -19,6 +19,21 @@ public class StartUpTests
         }
     }
 
+    // Job 1: the start-of-session events go out once per start, from the splash, with the
+    // deep-link path that opened the app as their source; the open counter is kept.
+    [Fact]
+    public void StartEventsGoOutOnceWithTheDeepLinkSource()
+    {
+        using (var game = new GameRun(null, d => DeepLinkManager.GetInstance().path = DeepLinkManager.Path.EmailWorld))
+        {
+            game.Do("wait 4");
+            Assert.Single(Runtime.logLines, l => l.Contains("event app_open {\"n_times_app_open\": 1, \"source\": \"deeplink_EmailWorld\"}"));
+            Assert.True(game.Logged("event splash_screen") && game.Logged("event new_install"));
+            Assert.Equal(2, CustomPlayerPrefs.GetInt("NUMBER_OF_APP_OPENS", 1));
+        }
+        MainMenuController.ShouldOpenEmailWorldAtStart = false;
+    }
+
     // Job 1, the other branches: a kept subscriber passes the receipt check (the store's empty
     // receipt leaves the state) and goes through the loading screen to the menu; a kept
     // decide-later user goes straight to the offer screen, marked as shown again.
