@@ -91,8 +91,9 @@ public class ServicesTests
         }
     }
 
-    // Job 16: the menu asks once for push permission (Accept prompts); a subscriber who played
-    // enough racers gets the review prompt, and Rate opens the store.
+    // Job 16: the menu asks once for push permission (Accept prompts, and push_accepted is
+    // tracked once); a subscriber who played enough racers gets the review prompt, and Rate
+    // opens the store.
     [Fact]
     public void MenuShowsThePushPopupOnceAndTheReviewPrompt()
     {
@@ -105,11 +106,12 @@ public class ServicesTests
             Assert.True(game.Logged("OpenURL: ") && CustomPlayerPrefs.GetBool(HighlightsRateUs.HAS_USER_GIVEN_RATINGS_FLAG));
             Assert.NotNull(GameObject.Find("PushNotificationsPermissionsPopup(Clone)"));
             game.Do("click AcceptButton", "wait 0.1");
-            Assert.True(game.Logged("prompting for push notifications"));
+            Assert.True(game.Logged("prompting for push notifications") && HighlightsPushNotifications.GetInstance().IsPushAccepted());
             Assert.Null(GameObject.Find("PushNotificationsPermissionsPopup(Clone)"));
             PushNotificationsPermissionsPopup.TryToOpenPopup();
             game.Do("wait 0.1");
             Assert.Null(GameObject.Find("PushNotificationsPermissionsPopup(Clone)"));
+            Assert.Single(UnityEngine.Runtime.logLines, l => l.Contains("event push_accepted"));
         }
     }
 

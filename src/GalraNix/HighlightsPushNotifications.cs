@@ -37,7 +37,11 @@ namespace GalraNix
         {
             if (isTokenRegistered == 0)
             {
-
+                if (IsPushAccepted())
+                {
+                    isTokenRegistered = 1;
+                    TrackPushAccepted();
+                }
             }
         }
 
@@ -51,6 +55,7 @@ namespace GalraNix
         public void PromptForPushNotifications()
         {
             HighlightsUtils.Log("prompting for push notifications");
+            PlayerPrefs.SetInt(TOKEN_COLLECTED_TAG, 1);
         }
 
         public void OpenSettings()
