@@ -42,12 +42,12 @@ public class Character : MonoBehaviour
         string currentEvent = SpecialContentManager.GetInstance().GetActiveOfferName();
 
         // The default skin is looked up first; an event skin is tried only when the default exists
-        // and an offer is active, and if "snail_" plus the offer name is not in the data, skin
-        // becomes null.
+        // and an offer is active, and if "snail_" plus the offer name is not in the data, the
+        // default skin stays.
         Spine.Skin skin = skeletonAnimation.SkeletonData.FindSkin("snail_default");
         if (skin != null && !string.IsNullOrEmpty(currentEvent))
         {
-            skin = skeletonAnimation.SkeletonData.FindSkin("snail_" + currentEvent);
+            skin = skeletonAnimation.SkeletonData.FindSkin("snail_" + currentEvent) ?? skin;
         }
         skeletonAnimation.Skeleton.SetSkin(skin);
         skeletonAnimation.Skeleton.SetSlotsToSetupPose();

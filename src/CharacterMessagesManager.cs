@@ -86,15 +86,16 @@ public class CharacterMessagesManager : MonoBehaviour
         }
         else
         {
-            // Re-rolls until the text differs from the last one; if both localized messages are
-            // identical this never ends.
+            // Re-rolls until the text differs from the last one, unless both localized messages
+            // are the same text.
+            bool messagesDiffer = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message1") != LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message2");
             do
             {
                 // The int Range excludes the upper bound, so r is 1 or 2.
                 int r = Random.Range(1, NUMBER_OF_CUSTOM_MESSAGES + 1);
                 message = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message" + r);
             }
-            while (message == lastMessage);
+            while (messagesDiffer && message == lastMessage);
         }
 
         lastMessage = message;

@@ -381,11 +381,12 @@ public class CustomHorizontalScrollSnap : HorizontalScrollSnap
 
             // Counts whole strides from the first page to the release point, rounding to the
             // nearer page: with stride 850 and d = 1300, 1 whole page plus 450 > 425 gives
-            // pageShift 2.
+            // pageShift 2; d = -100 gives -1 plus 750 > 425, so pageShift 0.
             var d = initialPosition.x - releasingPoint.x;
             var f = Distance + Spacing;
-            //Stores the number of whole screens the user needs to pass, either right or left.
-            int pageShift = (int)(d / f);
+            //Stores the number of whole screens the user needs to pass, either right or left,
+            //rounded down so that the remainder below is normalized from the same page.
+            int pageShift = Mathf.FloorToInt(d / f);
             //Equivalent to d % f.
             var offset = d % f;
 

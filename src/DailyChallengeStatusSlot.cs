@@ -13,11 +13,13 @@ public class DailyChallengeStatusSlot : MonoBehaviour
 	public Sprite LabelDown;
 
 	Image statusImage;
+	Sprite upComingStatus;
 	private DailyChallengesPopup parentPopup;
 
 	private void Awake()
 	{
 		statusImage = transform.Find("Status").GetComponent<Image>();
+		upComingStatus = statusImage.sprite;
 		parentPopup = GameObject.Find("Popup").GetComponent<DailyChallengesPopup>();
 	}
 
@@ -29,6 +31,7 @@ public class DailyChallengeStatusSlot : MonoBehaviour
 		Image img = GetComponent<Image>();
 		img.sprite = LabelDown;
 		img.SetNativeSize();
+		statusImage.sprite = upComingStatus;
 
 		RectTransform rectTransform = statusImage.GetComponent<RectTransform>();
 		// Centre anchors with zero offsets, so SetNativeSize below gives the status icon its own
@@ -46,8 +49,7 @@ public class DailyChallengeStatusSlot : MonoBehaviour
 		case Challenge.State.Missed:
 			statusImage.sprite = Missed;
 			break;
-		// UpComing keeps the status sprite from the prefab or from an earlier call; only the label
-		// fades.
+		// UpComing keeps the status sprite from the prefab; only the label fades.
 		case Challenge.State.UpComing:
 			GetComponent<Image>().color = new Color(1,1,1,0.5f);
 			break;

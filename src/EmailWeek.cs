@@ -72,6 +72,9 @@ public class EmailWeek : Week, ParentGateDelegate, EmailPopupDelegate {
 		specialButton.transform.SetParent(thumbnailsTransform);
 		specialButton.transform.localScale = Vector3.one;
 		specialButton.transform.localPosition = Vector3.zero;
+		// The thumbnails stay; the bundle is released so that the week can be built again.
+		bundle.Unload(false);
+		theWeekLoader.Dispose();
 		// Reached only after a successful load.
 		Destroy(transform.Find("DownloadSection").gameObject);
 	}

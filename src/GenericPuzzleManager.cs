@@ -39,7 +39,9 @@ public abstract class GenericPuzzleManager : MonoBehaviour
         {
         }
 
-        return www.assetBundle;
+        AssetBundle bundle = www.assetBundle;
+        www.Dispose();
+        return bundle;
     }
 
     protected virtual void Start()

@@ -70,7 +70,7 @@ public class HiddenPicturesLocalizationManager : MonoBehaviour
 			File.WriteAllBytes(PATH, www.bytes);
 
 			// Deserialize local json
-			StreamReader configFile = new StreamReader(PATH);
+			using StreamReader configFile = new StreamReader(PATH);
 			Dictionary<string, object> jsonLocalization = Json.Deserialize(configFile.ReadToEnd()) as Dictionary<string, object>;
 
 			// Save local json version
@@ -102,7 +102,7 @@ public class HiddenPicturesLocalizationManager : MonoBehaviour
 
 			try {
 				// Deserialize
-				StreamReader configFile = new StreamReader(PATH);
+				using StreamReader configFile = new StreamReader(PATH);
 				Dictionary<string, object> jsonLocalization = Json.Deserialize(configFile.ReadToEnd()) as Dictionary<string, object>;
 				localizedWords = jsonLocalization["words"] as Dictionary<string, object>;
 			} 

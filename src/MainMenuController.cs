@@ -441,7 +441,7 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
 
     public void SetIsFirstTimeUserExperienceFlag(bool value)
     {
-        CustomPlayerPrefs.SetBool(IS_FIRST_TIME_USER_EXPERIENCE_TAG, false);
+        CustomPlayerPrefs.SetBool(IS_FIRST_TIME_USER_EXPERIENCE_TAG, value);
     }
 
     public void Populate()

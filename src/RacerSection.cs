@@ -104,7 +104,8 @@ public class RacerSection : MonoBehaviour
         sequence.AppendCallback(delegate
         {
             // The shine sweeps from -0.5 to 1 over one second, then runs again. The second sweep
-            // starts from the value reset in the callback, and the sequence loops forever.
+            // starts from the value reset in the callback, and the sequence loops until the
+            // section is destroyed.
             DOTween.Sequence()
                 .Append(DOTween.To(() => shinePos, x => button.GetComponent<Image>().material.SetFloat("_ShineLocation", x), 1, 1f))
                 .AppendCallback(delegate
@@ -113,7 +114,8 @@ public class RacerSection : MonoBehaviour
                 })
                 .Append(DOTween.To(() => shinePos, x => button.GetComponent<Image>().material.SetFloat("_ShineLocation", x), 1, 1f))
                 .AppendInterval(0.5f)
-                .SetLoops(-1);
+                .SetLoops(-1)
+                .SetLink(gameObject);
         });
     }
 

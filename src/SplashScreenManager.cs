@@ -309,7 +309,7 @@ public class SplashScreenManager : MonoBehaviour, RemoteConfigurationDelegate, R
 		var deviceLanguage = LocalizationHelper.GetLanguage(); //Log device language in MP
 		HighlightsAnalytics.GetInstance().RegisterPeopleProperty("device_language", deviceLanguage);
 
-		var system = "android";
+		var system = Application.platform == RuntimePlatform.Android ? "android" : "ios";
 		HighlightsAnalytics.GetInstance().RegisterSuperAndPeopleProperty("operating_system", system);
 
 		// NEW_INSTALL_TAG is set once, so new_install and FTUE true are sent only on the first run

@@ -117,6 +117,7 @@ public class StarSystem : MonoBehaviour {
     }
 
     public void StopPulsing() {
+        loops = 0;
         if(pulsingSequence != null) {
             pulsingSequence.Kill();
             pulsingSequence = null;

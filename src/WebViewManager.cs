@@ -40,7 +40,15 @@ public class WebViewManager : MonoBehaviour
 	private IEnumerator LoadHtmlFromUrl(string url) {
 		WWW www = new WWW(url);
 		yield return www;
+		// A failed request shows no page: the web view closes and the generic error is shown.
+		if (!string.IsNullOrEmpty(www.error)) {
+			www.Dispose();
+			CloseWebView();
+			AlertDialog.CreateLocalizedDialog("genericErrorBody");
+			yield break;
+		}
 		webView.LoadHTML( www.text, url );
+		www.Dispose();
 	}
 
 	public void CloseWebView()

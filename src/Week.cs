@@ -179,6 +179,9 @@ public class Week : MonoBehaviour
         {
             UpdateWorldStats(bundle, 5);
         }
+        // The thumbnails stay; the bundle is released so that the week can be built again.
+        bundle.Unload(false);
+        www.Dispose();
 
         // Reached only after a successful load; a failed load returns earlier and keeps the
         // download UI.

@@ -96,7 +96,7 @@ public class WinScreenLayer : MonoBehaviour
         List<GalraNix.HighlightsAnalytics.AnalyticsServices> toTrack = new List<GalraNix.HighlightsAnalytics.AnalyticsServices>();
         toTrack.Add(GalraNix.HighlightsAnalytics.AnalyticsServices.APPSFLYER);
 
-        GalraNix.HighlightsAnalytics.GetInstance().TrackEventWithProperties("wins_screen_replay_button", properties, toTrack);
+        GalraNix.HighlightsAnalytics.GetInstance().TrackEventWithProperties("win_screen_replay_button", properties, toTrack);
     }
 
     private void TrackNextButton()

@@ -191,6 +191,7 @@ public class WinScreenManager : MonoBehaviour
         racerScore.transform.Find("Text").GetComponent<Text>().text = "0/" + ScoreMenu.GetObjectsNumber();
 
         buttons = GameObject.Find("RacerButtons");
+        playNextButton = buttons.transform.Find("PlayNextButton").gameObject;
 
         steps = new List<WinScreenStep>();
         steps.Add(new WinScreenStepFadeIn());
@@ -352,8 +353,6 @@ public class WinScreenManager : MonoBehaviour
                 break;
         }
 
-        // In racer mode playNextButton is never assigned here, so this relies on an Inspector
-        // reference.
         CheckNextEnabled();
 
         foreach (WinScreenStep step in steps)

@@ -8,10 +8,7 @@ public class WinScreenStepUnlockPopup : WinScreenStep
 	Image lightRays;
 	Transform title, subtitle;
 
-	/// <summary>
-	/// Static, so the most recently built popup step sets the position used by every instance.
-	/// </summary>
-	static Vector3 origPos;
+	Vector3 origPos;
 
 	/// <summary>
 	/// Translates the title and subtitle once, treating their current text as lookup keys.

@@ -150,10 +150,11 @@ public class World : MonoBehaviour, ParentGateDelegate {
 
     /// <summary>
     /// IsLoaded is set even if the bundle is missing. A null skeleton is then passed on, and
-    /// LoadCharacterAsync will not retry.
+    /// LoadCharacterAsync will not retry. A character already held is unloaded first.
     /// </summary>
     protected virtual void LoadCharacter()
     {
+        UnloadCharacter();
         character.GetComponent<Character>().IsLoaded = true;
         GameObject skeleton = null;
 		string path = DownloadUtils.GetCharacterPathInStreamingAssets(index);
@@ -257,10 +258,12 @@ public class World : MonoBehaviour, ParentGateDelegate {
 
     public void RefreshWeeks()
     {
-		Week[] weeks = transform.Find("Weeks").Find("WeeksContent").gameObject.GetComponentsInChildren<Week>();
-        foreach (Week week in weeks)
+        // Everything Configure instantiated goes (weeks, racer section, countdown, offer, stats,
+        // bottom); the prefab's own children stay.
+        foreach (Transform child in transform.Find("Weeks").Find("WeeksContent"))
         {
-            Destroy(week.gameObject);
+            if (child.name.EndsWith("(Clone)"))
+                Destroy(child.gameObject);
         }
         StartCoroutine(LoadAndConfigureAsync());
     }
@@ -349,7 +352,7 @@ public class World : MonoBehaviour, ParentGateDelegate {
         {
             displayedWeeks = 4;
         }
-        else
+        else if (index == weeksPerBookbin + 1)
         {
             displayedWeeks = lastWeeksPerBookbin;
         }
@@ -427,6 +430,9 @@ public class World : MonoBehaviour, ParentGateDelegate {
 		}
 		character.SetActive (true);
 		Configure (www.assetBundle);
+		// Configure's assets stay; the bundle is released so that a refresh can load it again.
+		www.assetBundle.Unload(false);
+		www.Dispose();
     }
 
     protected void LoadAndConfigure(int index)
@@ -458,6 +464,8 @@ public class World : MonoBehaviour, ParentGateDelegate {
         character.SetActive(true);
 
         Configure( www.assetBundle );
+        www.assetBundle.Unload(false);
+        www.Dispose();
     }
 
     public void LevelUpAnimation()

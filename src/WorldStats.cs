@@ -187,8 +187,6 @@ public class WorldStats : MonoBehaviour
     #region Callbacks
     public void AverageStarsButtonCallback()
     {
-        // OnComponentClicked also tracks, so this tap is tracked twice.
-        TrackStatsButton(Stats.AverageStars);
         OnComponentClicked(averageStars, Stats.AverageStars);
     }
 

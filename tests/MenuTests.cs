@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using DG.Tweening;
 using GalraNix;
@@ -62,6 +65,8 @@ public class MenuTests
             // Decide-later: one week. Subscriber: 9 weeks, four in worlds 1 and 2, one in world 3.
             Assert.Equal(weeks, Worlds[1].weeksContent.GetComponentsInChildren<Week>().Length);
             Assert.Equal(!conversion, Worlds[worlds - 1].weeksContent.GetComponentsInChildren<Week>().Length == 1 && Worlds[worlds - 1].GetComponentInChildren<WeekCountdown>() != null);
+            // The conversion world (index 2) lies past the eligible weeks' worlds: it shows none.
+            if (conversion) Assert.Empty(Worlds[worlds - 1].weeksContent.GetComponentsInChildren<Week>());
             Assert.False(Failed(game));
         }
     }
@@ -82,6 +87,46 @@ public class MenuTests
             game.Do("wait 3");
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
             Assert.False(Failed(game));
+        }
+    }
+
+    // A refreshed world (its bundle in the data folder) holds its content once and its character
+    // again: the first configure released the world, week and character bundles.
+    [Fact]
+    public void RefreshedWorldRebuildsItsContentOnce()
+    {
+        using (var game = new GameRun("Scenes/Menu", d => File.Copy(DownloadUtils.GetWorldPathInStreamingAssets(1), DownloadUtils.GetWorldPathInDocuments(1))))
+        {
+            game.Do("wait 3");
+            World world = Worlds[1];
+            string[] Content() => world.weeksContent.transform.Cast<Transform>().Where(t => t != null).Select(t => t.name).ToArray();
+            string[] before = Content();
+            world.RefreshWeeks();
+            game.Do("wait 1");
+            Assert.Equal(before, Content());
+            Assert.Equal(20, world.weeksContent.GetComponentsInChildren<ExerciseButton>().Length);
+            Assert.Single(world.character.GetComponentsInChildren<Spine.Unity.SkeletonGraphic>());
+            Assert.False(Failed(game));
+        }
+    }
+
+    // A second visit to a world whose two messages read the same (a language falling back to
+    // one text) still gives a message.
+    [Fact]
+    public void RepeatVisitWithOneMessageTextEnds()
+    {
+        using (var game = new GameRun("Scenes/Menu"))
+        {
+            game.Do("wait 3");
+            var words = (Dictionary<string, object>)typeof(LocalizationHelper).GetField("localizedStrings", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            object second = words["character1Message2"];
+            words["character1Message2"] = words["character1Message1"];
+            try
+            {
+                var messages = CharacterMessagesManager.GetInstance();
+                Assert.True(Task.Run(() => { messages.GetGenericMessage(); messages.GetGenericMessage(); }).Wait(5000));
+            }
+            finally { words["character1Message2"] = second; }
         }
     }
 

@@ -322,4 +322,23 @@ public class RulesTests
             Assert.Equal(7, subscription.GetDaysBeforeNextWeek());
         }
     }
+
+    // Endless paging: a release snaps to the nearer page on either side of the first one
+    // (stride 850, first page at 0).
+    [Theory]
+    [InlineData(100, 0)]
+    [InlineData(500, 850)]
+    [InlineData(-1300, -1700)]
+    public void EndlessReleaseSnapsToTheNearestPage(float releaseX, float pageX)
+    {
+        using (var game = new GameRun("OfferScreen"))
+        {
+            var snap = new GameObject("Snap").AddComponent<CustomHorizontalScrollSnap>();
+            snap.scrollingMode = ScrollingMode.Endless;
+            snap.Distance = 800;
+            snap.Spacing = 50;
+            MethodInfo find = typeof(CustomHorizontalScrollSnap).GetMethod("FindClosestFrom", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(pageX, ((Vector3)find.Invoke(snap, new object[] { new Vector3(releaseX, 0, 0), null })).x);
+        }
+    }
 }

@@ -75,6 +75,20 @@ public class WinScreenTests
         }
     }
 
+    // With both unlocks, each popup slides in and out at its own height.
+    [Fact]
+    public void EachUnlockPopupSlidesAtItsOwnHeight()
+    {
+        WinScreenManager.Configure(3, 5, 1, Orientation.PORTRAIT, true, true, 0);
+        using (var game = new GameRun("Scenes/WinScreen"))
+        {
+            game.Do("wait 12");
+            Assert.Equal(new Vector2(1200, 150), (Vector2)GameObject.Find("SuperChallengePopup").transform.localPosition);
+            Assert.Equal(new Vector2(1200, -150), (Vector2)GameObject.Find("RacerPopup").transform.localPosition);
+        }
+        WinScreenManager.SetAsNotConfigured();
+    }
+
     [Theory]
     [InlineData(1, 1, false, 2, 1)]
     [InlineData(5, 1, false, 1, 2)]   // super challenge still locked: the next week

@@ -30,10 +30,10 @@ namespace Host
             return go;
         }
 
-        static GameObject Popup(string name, GameObject parent, string title, string subtitle, string buttonName, UnityEngine.Events.UnityAction onClick)
+        static GameObject Popup(string name, GameObject parent, float y, string title, string subtitle, string buttonName, UnityEngine.Events.UnityAction onClick)
         {
             GameObject popup = Scenes.Obj(name, parent);
-            popup.GetComponent<RectTransform>().anchoredPosition = new Vector2(-1200, 0);
+            popup.GetComponent<RectTransform>().anchoredPosition = new Vector2(-1200, y);
             Hidden(Scenes.Obj("LightRays", popup)).AddComponent<Image>();
             Scenes.Obj("Thumbnail", popup).AddComponent<Image>();
             Hidden(Scenes.Label("Title", popup, title).gameObject);
@@ -76,8 +76,8 @@ namespace Host
             starCounter.whiteOverlay.color = new Color(1, 1, 1, 0);
             starCounter.atlas = new SpriteAtlas();
 
-            Popup("SuperChallengePopup", foreground, "superChallengeUnlockTitle", "unlockPopupSubtitle", "PlaySuperChallengeButton", layer.PlaySuperChallengeCallback);
-            Popup("RacerPopup", foreground, "racerUnlockTitle", "unlockPopupSubtitle", "PlayRacerButton", layer.PlayRacerCallback);
+            Popup("SuperChallengePopup", foreground, 150, "superChallengeUnlockTitle", "unlockPopupSubtitle", "PlaySuperChallengeButton", layer.PlaySuperChallengeCallback);
+            Popup("RacerPopup", foreground, -150, "racerUnlockTitle", "unlockPopupSubtitle", "PlayRacerButton", layer.PlayRacerCallback);
 
             GameObject racerScore = Scenes.Obj("RacerScore", foreground);
             Scenes.Label("Text", racerScore, "");

@@ -40,6 +40,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween
+        {
+            t.link = gameObject;
+            return t;
+        }
+
         /// <summary>Places the tween at the current end of the sequence.</summary>
         public static Sequence Append(this Sequence s, Tween t)
         {

@@ -23,6 +23,8 @@ namespace DG.Tweening
         internal Ease ease = Ease.OutQuad;
         internal float overshootOrAmplitude = 1.70158f, period;
         internal object id, target;
+        // SetLink: the tween is killed once this object is destroyed.
+        internal UnityEngine.GameObject link;
         internal Sequence parent;
         internal bool killed, paused;
         // Bumped by Kill and Restart, so an update in progress (a callback killed or restarted its
@@ -39,6 +41,11 @@ namespace DG.Tweening
 
         internal void Advance(float dt)
         {
+            if ((object)link != null && link == null)
+            {
+                DoKill();
+                return;
+            }
             int g = generation;
             while (true)
             {

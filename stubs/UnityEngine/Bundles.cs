@@ -33,6 +33,11 @@ namespace UnityEngine
             while (i < lines.Length && lines[i].Trim().Length == 0) i++;
             if (i == lines.Length || !lines[i].StartsWith("bundle ")) return null;
             var bundle = new AssetBundle { name = lines[i].Substring(7).Trim() };
+            if (loaded.Exists(b => b.name == bundle.name))
+            {
+                Debug.Log("The AssetBundle '" + source + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                return null;
+            }
             Dictionary<string, Hash128> hashes = null;
             for (i++; i < lines.Length; i++)
             {
@@ -174,7 +179,7 @@ namespace UnityEngine
     }
 
     /// <summary>Completes in its constructor: plain paths and file:// URLs are read from disk, http:// is fetched (GET, or POST with a body).</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(5) };
         AssetBundle bundle;
@@ -239,6 +244,9 @@ namespace UnityEngine
                 return bundle;
             }
         }
+
+        /// <summary>The request is over at construction and its bytes are managed memory: nothing to release.</summary>
+        public void Dispose() { }
 
         public static WWW LoadFromCacheOrDownload(string url, Hash128 hash) => new WWW(url);
         public static WWW LoadFromCacheOrDownload(string url, int version) => new WWW(url);
