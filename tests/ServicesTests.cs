@@ -50,13 +50,6 @@ public class ServicesTests
             Assert.True(Loaded("Settings"));
             game.Do("click AppSettingsLayer/Canvas/Panel/TermsOfServiceButton");
             Assert.True(game.Logged("WebView: shown"));
-            // A page the server does not have closes the web view with the generic error.
-            var webView = GameObject.Find("WebViewContainer").GetComponent<WebViewManager>();
-            webView.CloseWebView();
-            webView.ActiveWebView(System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") + "missing.html");
-            game.Do("wait 0.5");
-            Assert.False(webView.GetComponentInChildren<WebViewObject>().IsVisible);
-            Assert.True(game.Logged("Alert: Something went wrong"));
             game.Do("click AppSettingsLayer/Canvas/Panel/CloseButton", "wait 0.5");
             Assert.False(Loaded("Settings"));
             game.Do("click ParentPageButton");

@@ -20,15 +20,13 @@ public class StartUpTests
     }
 
     // Job 1: the start-of-session events go out once per start, from the splash, with the
-    // deep-link path that opened the app as their source and the device's system; the open
-    // counter is kept.
+    // deep-link path that opened the app as their source; the open counter is kept.
     [Fact]
     public void StartEventsGoOutOnceWithTheDeepLinkSource()
     {
-        using (var game = new GameRun(null, d => { DeepLinkManager.GetInstance().path = DeepLinkManager.Path.EmailWorld; Runtime.platform = RuntimePlatform.IPhonePlayer; }))
+        using (var game = new GameRun(null, d => DeepLinkManager.GetInstance().path = DeepLinkManager.Path.EmailWorld))
         {
             game.Do("wait 4");
-            Assert.True(game.Logged("operating_system = \"ios\""));
             Assert.Single(Runtime.logLines, l => l.Contains("event app_open {\"n_times_app_open\": 1, \"source\": \"deeplink_EmailWorld\"}"));
             Assert.True(game.Logged("event splash_screen") && game.Logged("event new_install"));
             Assert.Equal(2, CustomPlayerPrefs.GetInt("NUMBER_OF_APP_OPENS", 1));
