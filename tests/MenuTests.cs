@@ -99,7 +99,7 @@ public class MenuTests
         {
             game.Do("wait 3");
             World world = Worlds[1];
-            string[] Content() => world.weeksContent.transform.Cast<Transform>().Where(t => t != null).Select(t => t.name).ToArray();
+            string[] Content() => world.weeksContent.transform.Cast<Transform>().Select(t => t.name).ToArray();
             string[] before = Content();
             world.RefreshWeeks();
             game.Do("wait 1");
