@@ -107,10 +107,10 @@ public class AnimationsManager : MonoBehaviour
         if (zoomController == null)
             return;
 
-        Transform objRect = zoomController.GetZoomController().transform;
+        Transform zoomTransform = zoomController.GetZoomController().transform;
         // The image starts fully zoomed in, then zooms out after a 0.25 s delay, and play resumes
         // when that finishes.
-        objRect.localScale = PinchZoom.MAX_SCALE;
+        zoomTransform.localScale = PinchZoom.MAX_SCALE;
 
         var seq = ZoomOut(FOUND_OBJ_BAR_SHIFT_DURATION);
         seq.AppendCallback(() => {

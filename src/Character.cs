@@ -53,11 +53,11 @@ public class Character : MonoBehaviour
         skeletonAnimation.Skeleton.SetSlotsToSetupPose();
     }
 
-    public void InitializeAnimation(GameObject prefab)
+    public void InitializeAnimation(GameObject animationObject)
     {
-        prefab.transform.SetParent(transform);
-        prefab.transform.localPosition = Vector3.zero;
-        prefab.transform.localScale = Vector3.one * 2;
+        animationObject.transform.SetParent(transform);
+        animationObject.transform.localPosition = Vector3.zero;
+        animationObject.transform.localScale = Vector3.one * 2;
     }
 
     /// <summary>

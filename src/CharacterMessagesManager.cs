@@ -91,9 +91,9 @@ public class CharacterMessagesManager : MonoBehaviour
             bool messagesDiffer = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message1") != LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message2");
             do
             {
-                // The int Range excludes the upper bound, so r is 1 or 2.
-                int r = Random.Range(1, NUMBER_OF_CUSTOM_MESSAGES + 1);
-                message = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message" + r);
+                // The int Range excludes the upper bound, so messageNumber is 1 or 2.
+                int messageNumber = Random.Range(1, NUMBER_OF_CUSTOM_MESSAGES + 1);
+                message = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message" + messageNumber);
             }
             while (messagesDiffer && message == lastMessage);
         }

@@ -19,7 +19,7 @@ public static class DownloadUtils
         return "ios/";
     }
 
-    public static string GetSeasonalResourcePathinStreamignAssets(string offerName)
+    public static string GetSeasonalResourcePathInStreamingAssets(string offerName)
     {
         if (Application.platform == RuntimePlatform.Android)
         {
@@ -116,12 +116,12 @@ public static class DownloadUtils
     /// <summary>
     /// Week 2 of world 5 gives "week_bundle2_5".
     /// </summary>
-    private static string GetWeekAssetBoundleName(int weekIndex, int worldIndex)
+    private static string GetWeekAssetBundleName(int weekIndex, int worldIndex)
     {
         return WEEK_BUNDLE_NAME + weekIndex + "_" + worldIndex;
     }
 
-    private static string GetWorldAssetBoundleName(int worldIndex)
+    private static string GetWorldAssetBundleName(int worldIndex)
     {
         return WORLD_BUNDLE_NAME + worldIndex;
     }

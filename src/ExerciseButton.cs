@@ -24,15 +24,15 @@ public class ExerciseButton : MonoBehaviour {
 		GetComponent<Image>().sprite = thumbnail;
 		GetComponent<Button>().onClick.AddListener(OnClick);
         int stars = StarSystemHelper.GetCollectedStarsForHiddenPictures(index, week);
-		Transform starts = transform.Find("Stars");
+		Transform starsParent = transform.Find("Stars");
         // Exactly one of Stars0..Stars3 is shown, matching the collected count. A count outside
         // 0–3 hides all four. Each child must exist, or Find returns null and this throws.
         for (int i = 0; i < 4; ++i)
         {
             if (i == stars) {
-                starts.transform.Find("Stars" + i).localScale = Vector3.one;
+                starsParent.transform.Find("Stars" + i).localScale = Vector3.one;
             } else {
-                starts.transform.Find("Stars" + i).localScale = Vector3.zero;
+                starsParent.transform.Find("Stars" + i).localScale = Vector3.zero;
             }
         }
 	}

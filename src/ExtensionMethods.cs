@@ -7,15 +7,15 @@ using UnityEngine;
 /// </summary>
 public static class ExtensionMethods {	public static T[] GetAllComponentsInChildren<T>(this Transform trans)
 	{
-		List<T> list = new List<T>();
-		foreach (Transform item in trans)
+		List<T> components = new List<T>();
+		foreach (Transform child in trans)
 		{
-			T[] componentsInChildren = item.GetComponentsInChildren<T>();
-			foreach (T item2 in componentsInChildren)
+			T[] componentsInChildren = child.GetComponentsInChildren<T>();
+			foreach (T component in componentsInChildren)
 			{
-				list.Add(item2);
+				components.Add(component);
 			}
 		}
-		return list.ToArray();
+		return components.ToArray();
 	}
 }

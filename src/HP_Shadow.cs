@@ -47,22 +47,22 @@ public class HP_Shadow : BaseMeshEffect
         Color32 vColor = m_EffectColor;
 
         // Vertex reused while walking through 'helper.currentVertCount'.
-        UIVertex vertexIndex = new UIVertex();
+        UIVertex vertex = new UIVertex();
 
         // Works through the helper's vertices by index rather than the copied stream, so the
         // changes are written straight back to the mesh.
         for (int i = 0; i < currentVertCount; ++i)
         {
-            helper.PopulateUIVertex(ref vertexIndex, i);
-            vertexIndex.color = vColor;
+            helper.PopulateUIVertex(ref vertex, i);
+            vertex.color = vColor;
 
-            var pos = vertexIndex.position;
+            var pos = vertex.position;
 
             // Fixed shift of 15 local units downward, whatever the size of the graphic.
             pos.y -= 15;
-            vertexIndex.position = pos;
+            vertex.position = pos;
 
-            helper.SetUIVertex(vertexIndex, i);
+            helper.SetUIVertex(vertex, i);
         }
     }
 }

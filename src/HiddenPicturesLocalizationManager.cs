@@ -64,13 +64,13 @@ public class HiddenPicturesLocalizationManager : MonoBehaviour
 
 		// Check is necessary because when hp app is already updated, the API response is "updated" string
 		if (string.IsNullOrEmpty(www.error) && www.text != "\"updated\"") {																					
-			string PATH = GetLocalPath();
+			string path = GetLocalPath();
 
 			// Save file in local
-			File.WriteAllBytes(PATH, www.bytes);
+			File.WriteAllBytes(path, www.bytes);
 
 			// Deserialize local json
-			using StreamReader configFile = new StreamReader(PATH);
+			using StreamReader configFile = new StreamReader(path);
 			Dictionary<string, object> jsonLocalization = Json.Deserialize(configFile.ReadToEnd()) as Dictionary<string, object>;
 
 			// Save local json version
@@ -98,11 +98,11 @@ public class HiddenPicturesLocalizationManager : MonoBehaviour
 		// Reads the file only on first use; later downloads are not picked up until this object is
 		// recreated.
 		if (localizedWords.Count == 0) {
-			string PATH = GetLocalPath();
+			string path = GetLocalPath();
 
 			try {
 				// Deserialize
-				using StreamReader configFile = new StreamReader(PATH);
+				using StreamReader configFile = new StreamReader(path);
 				Dictionary<string, object> jsonLocalization = Json.Deserialize(configFile.ReadToEnd()) as Dictionary<string, object>;
 				localizedWords = jsonLocalization["words"] as Dictionary<string, object>;
 			} 

@@ -328,13 +328,13 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
             return;
         }
 
-        bool shouldShowPopop = false;
+        bool shouldShowPopup = false;
         // The first prompt depends on racers played. Later prompts depend on puzzles solved since
         // the last prompt.
         if(CustomPlayerPrefs.GetBool(HighlightsRateUs.IS_FIRST_SHOWING, true))
         {
             //Should prompt first review only after a certain amount of racers have been played
-            shouldShowPopop = highlightsRateUs.IsTriggerAboveOrEqualToThreshold(
+            shouldShowPopup = highlightsRateUs.IsTriggerAboveOrEqualToThreshold(
                 HighlightsRateUs.RACERS_PLAYED_TRIGGER,
                 HighlightsRateUs.RACERS_PLAYED_THRESHOLD
             );
@@ -342,7 +342,7 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
         else
         {
             //Should prompt again if the threshold of solver puzzles has been solved since last ask
-            shouldShowPopop = highlightsRateUs.IsTriggerAboveOrEqualToThreshold(
+            shouldShowPopup = highlightsRateUs.IsTriggerAboveOrEqualToThreshold(
                 HighlightsRateUs.PUZZLES_SINCE_LAST_REQUEST_TRIGGER,
                 HighlightsRateUs.PUZZLES_SINCE_LAST_REQUEST_THRESHOLD
             );
@@ -351,10 +351,10 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
         // The configuration flag overrides the thresholds but not the user-state check above.
         if(CustomGlobals.Configuration.FORCE_RATE_US_POPUP)
         {
-            shouldShowPopop = true;
+            shouldShowPopup = true;
         }
 
-        if(shouldShowPopop)
+        if(shouldShowPopup)
         {
             // Marking the prompt as shown and resetting the puzzle counter both happen before
             // prompting, so the next request needs a fresh threshold of puzzles.
@@ -448,10 +448,10 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
     {
         //Calculate number of worlds
         //Number of weeks divided by weeks per page
-        int numDaysSinceFirstLogin = SubscriptionManager.GetInstance().GetNumberOfEligibleWeeks() + 1;
+        int numberOfWeeks = SubscriptionManager.GetInstance().GetNumberOfEligibleWeeks() + 1;
         // Ceiling division by four weeks per world. For example, 5 eligible weeks plus 1 gives 6,
         // and (6 + 3) / 4 = 2 pages.
-        int numPages = (numDaysSinceFirstLogin + 4 - 1) / 4;
+        int numPages = (numberOfWeeks + 4 - 1) / 4;
 
         // Add Email world
         mainMenuView.AddEmailWorld(numPages);

@@ -131,12 +131,12 @@ public class MainMenuView : MonoBehaviour
 
             if (mainMenuController.ShouldUpdateUI())
             {
-                GameObject containerDaysAnExercises = mainMenuController.GetCurrentWorld().GetWeeksContent();
+                GameObject weeksContent = mainMenuController.GetCurrentWorld().GetWeeksContent();
 
                 // The 4-unit threshold in world space is the point where scrolled week content
                 // reaches the overlay buttons; below it they are hidden so they don't overlap the
                 // content.
-                float diff = SettingsAndParentPageButton.GetInstance().transform.position.y - containerDaysAnExercises.transform.position.y;
+                float diff = SettingsAndParentPageButton.GetInstance().transform.position.y - weeksContent.transform.position.y;
                 if (diff < 4.0f)
                 {
                     SettingsAndParentPageButton.GetInstance().Hide();
@@ -155,7 +155,7 @@ public class MainMenuView : MonoBehaviour
                     // Only worlds whose character is unknown carry an "UpdateButton" child, so the
                     // lookup runs only under that check.
                     GameObject updateUnknownWorldButton = mainMenuController.GetCurrentWorld().transform.Find("UpdateButton").gameObject;
-                    float updateUnknownWorldButtonDiff = updateUnknownWorldButton.transform.position.y - containerDaysAnExercises.transform.position.y;
+                    float updateUnknownWorldButtonDiff = updateUnknownWorldButton.transform.position.y - weeksContent.transform.position.y;
 
                     if (updateUnknownWorldButtonDiff < 4.0f)
                     {
@@ -196,8 +196,8 @@ public class MainMenuView : MonoBehaviour
         // current world exists; otherwise the arrows count as active.
         if (MainMenuController.CurrentWorldIndex < mainMenuController.worlds.Length)
         {
-            GameObject containerDaysAnExercises = mainMenuController.GetCurrentWorld().GetWeeksContent();
-            float diffPosY = leftArrow.transform.position.y - containerDaysAnExercises.transform.position.y;
+            GameObject weeksContent = mainMenuController.GetCurrentWorld().GetWeeksContent();
+            float diffPosY = leftArrow.transform.position.y - weeksContent.transform.position.y;
             if (diffPosY < 4.0f)
             {
                 activeArrows = false;
@@ -429,9 +429,9 @@ public class MainMenuView : MonoBehaviour
             mainMenuController.GetCurrentWorld().Bob();
     }
 
-    public void ResetBob(int previoudWorldIndex)
+    public void ResetBob(int previousWorldIndex)
     {
-        mainMenuController.GetWorldAtIndex(previoudWorldIndex).StopBob();
+        mainMenuController.GetWorldAtIndex(previousWorldIndex).StopBob();
         // bobCoroutine must already be set by an entry flow; otherwise StopCoroutine receives
         // null.
         StopCoroutine(bobCoroutine);

@@ -107,17 +107,17 @@ public class PinchZoom : MonoBehaviour
                 var touch = Input.GetTouch(i);
 
                 // Get the boundaries of the content fitter
-                var IC_rect = GameObject.Find("ContentFitter").GetComponent<RectTransform>();
+                var contentFitterRect = GameObject.Find("ContentFitter").GetComponent<RectTransform>();
 
                 Vector2 localCursor;
                 // Get the position relative to the panel
-                RectTransformUtility.ScreenPointToLocalPointInRectangle(IC_rect, touch.position, Camera.main, out localCursor);
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(contentFitterRect, touch.position, Camera.main, out localCursor);
 
                 // Out of the boundaries, so don't process it
-                if (IC_rect.rect.xMin > localCursor.x ||
-                    IC_rect.rect.xMax < localCursor.x ||
-                    IC_rect.rect.yMin > localCursor.y ||
-                    IC_rect.rect.yMax < localCursor.y)
+                if (contentFitterRect.rect.xMin > localCursor.x ||
+                    contentFitterRect.rect.xMax < localCursor.x ||
+                    contentFitterRect.rect.yMin > localCursor.y ||
+                    contentFitterRect.rect.yMax < localCursor.y)
                 {
                     return;
                 }
@@ -222,14 +222,14 @@ public class PinchZoom : MonoBehaviour
 
 			// Moving the pivot shifts the children, so their world positions are saved first and
 			// put back afterwards.
-			Vector3 temp = this.transform.position;
-			Vector3 temp2 = hintCircle.transform.position;
+			Vector3 imagePosition = this.transform.position;
+			Vector3 hintCirclePosition = hintCircle.transform.position;
 
 			// Change point of origin to pixel point
 			parentObject.transform.localPosition = touchPos;
 
-			this.transform.position = temp;
-			hintCircle.transform.position = temp2;
+			this.transform.position = imagePosition;
+			hintCircle.transform.position = hintCirclePosition;
 
 			curDist = t0.position - t1.position;
 			prevDist = (t0.position - t0.deltaPosition) - (t1.position - t1.deltaPosition);

@@ -12,8 +12,8 @@ public class RacerSection : MonoBehaviour
 
     public static RacerSection Create(GameObject prefab, Sprite thumbnail, int worldIndex, Color backgroundColor, int patternIndex)
     {
-        GameObject worldGO = Instantiate(prefab);
-        RacerSection racerSection = worldGO.GetComponent<RacerSection>();
+        GameObject sectionObject = Instantiate(prefab);
+        RacerSection racerSection = sectionObject.GetComponent<RacerSection>();
         racerSection.Init(thumbnail, worldIndex, backgroundColor, patternIndex);
         return racerSection;
     }
@@ -88,11 +88,11 @@ public class RacerSection : MonoBehaviour
     {
 		SoundManager.GetInstance().Play("Puzzle Race Reveal");
         float shinePos = -0.5f;
-        Image shuffleButtonEffectImage = button.GetComponent<Image>();
+        Image racerButtonImage = button.GetComponent<Image>();
         // The loaded material is shared by every image that uses it, so changing _ShineLocation
         // affects all tiles at once.
-        shuffleButtonEffectImage.material = Resources.Load("Materials/RacerHintMaterial", typeof(Material)) as Material;
-        shuffleButtonEffectImage.material.SetFloat("_ShineLocation", shinePos);
+        racerButtonImage.material = Resources.Load("Materials/RacerHintMaterial", typeof(Material)) as Material;
+        racerButtonImage.material.SetFloat("_ShineLocation", shinePos);
         GetComponentInChildren<ParticleSystem>().Play();
         Sequence sequence = DOTween.Sequence();
         sequence.AppendInterval(0.1f);

@@ -74,8 +74,8 @@ public class RemoteConfigurationManager : MonoBehaviour
 				Dictionary<string, object> dictionary = (Json.Deserialize(text) as Dictionary<string, object>);
 				// MiniJSON returns whole numbers as long, so the value is unboxed as long before
 				// narrowing to int. A missing "weeks" key throws here.
-				long num = (long)dictionary["weeks"];
-				SubscriptionManager.GetInstance().SetAvailableWeeksOnServer((int)num);
+				long weeks = (long)dictionary["weeks"];
+				SubscriptionManager.GetInstance().SetAvailableWeeksOnServer((int)weeks);
 				SpecialContentManager.GetInstance().GetValidContentFromJson(dictionary);
 				isInitialized = true;
 

@@ -29,7 +29,7 @@ public class SeasonalImage : MonoBehaviour
 
         if (assetBundle == null)
         {
-            string path = DownloadUtils.GetSeasonalResourcePathinStreamignAssets(activeOfferName);
+            string path = DownloadUtils.GetSeasonalResourcePathInStreamingAssets(activeOfferName);
 
             Debug.Log("path = " + path);
             WWW www = new WWW(path);

@@ -95,8 +95,7 @@ public class SecretRoomManager : MonoBehaviour
 			lockStatus = ! unlockSuperChallengesToggle.isOn;
 			CustomGlobals.Configuration.DEBUG_SetSuperChallengesLockStatus(lockStatus);
 
-			lockStatus = showAllWeeksToggle.isOn;
-			CustomGlobals.Configuration.DEBUG_SetShowAllWeeks(lockStatus);
+			CustomGlobals.Configuration.DEBUG_SetShowAllWeeks(showAllWeeksToggle.isOn);
 
 			int deliveryWeek = -1;
 			// Text that fails to parse clears the override instead of keeping an old one.
@@ -112,12 +111,12 @@ public class SecretRoomManager : MonoBehaviour
 				CustomGlobals.Configuration.DEBUG_SetForceCohort (HighlightsAbTest.Cohorts.UNSET);
 			}
 
-			lockStatus = useTestBundlesToggle.isOn;
+			bool useTestBundles = useTestBundlesToggle.isOn;
 
 			// Switching bundle source wipes the downloaded bundles so the other set is fetched
 			// fresh.
-			if (lockStatus != CustomGlobals.Configuration.DEBUG_GetUseTestBundles()) {
-				CustomGlobals.Configuration.DEBUG_SetUseTestBundles(lockStatus);
+			if (useTestBundles != CustomGlobals.Configuration.DEBUG_GetUseTestBundles()) {
+				CustomGlobals.Configuration.DEBUG_SetUseTestBundles(useTestBundles);
 				OnDeleteBundlesButtonCallback();
 			}
 		}

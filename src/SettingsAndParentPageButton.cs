@@ -148,8 +148,8 @@ public class SettingsAndParentPageButton : MonoBehaviour, ParentGateDelegate
 	{
 		lockButtons = true;
 		
-		AsyncOperation settingsPageLoadingOperation = SceneManager.LoadSceneAsync("Scenes/ParentPage", LoadSceneMode.Additive);
-		yield return settingsPageLoadingOperation;
+		AsyncOperation parentPageLoadingOperation = SceneManager.LoadSceneAsync("Scenes/ParentPage", LoadSceneMode.Additive);
+		yield return parentPageLoadingOperation;
 		
 		lockButtons = false;
 	}

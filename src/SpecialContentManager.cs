@@ -104,14 +104,14 @@ public class SpecialContentManager : MonoBehaviour
     /// </summary>
     public bool IsMessageDisplayed()
     {
-        bool r = newOfferMessageDisplayed;
+        bool wasDisplayed = newOfferMessageDisplayed;
 
         if(!newOfferMessageDisplayed)
         {
             newOfferMessageDisplayed = true;
         }
 
-        return r;
+        return wasDisplayed;
     }
 
     public bool HasNewOffer()

@@ -35,13 +35,13 @@ public class StarCounterInWinScreen : StarCounter
 		buttonPositionX = base.transform.localPosition.x;
 		int totalNumberOfStars = StarSystemHelper.GetTotalNumberOfStars();
 		int decideLaterNumberOfStars = StarSystemHelper.GetDecideLaterNumberOfStars();
-		// Stars counted toward rank now; num2 below is the count before this run.
-		int num = totalNumberOfStars - decideLaterNumberOfStars;
-		int num2 = num - WinScreenManager.totalNumberOfStarsInThisRun;
-		startingLevel = StarSystemHelper.GetLevelFromStars(num2);
-		endingLevel = StarSystemHelper.GetLevelFromStars(num);
-		string newSpriteGUID = $"starcounter_lv{startingLevel}";
-		avatar.sprite = atlas.GetSprite(newSpriteGUID);
+		// Stars counted toward rank now, and the count before this run.
+		int rankedStars = totalNumberOfStars - decideLaterNumberOfStars;
+		int rankedStarsBeforeRun = rankedStars - WinScreenManager.totalNumberOfStarsInThisRun;
+		startingLevel = StarSystemHelper.GetLevelFromStars(rankedStarsBeforeRun);
+		endingLevel = StarSystemHelper.GetLevelFromStars(rankedStars);
+		string spriteName = $"starcounter_lv{startingLevel}";
+		avatar.sprite = atlas.GetSprite(spriteName);
 		avatar.SetNativeSize();
 		// Level 0 has no badge; it is shown again only on level-up.
 		if (startingLevel == 0)
@@ -50,8 +50,8 @@ public class StarCounterInWinScreen : StarCounter
 		}
 		// Fraction of the starting level already filled, e.g. 15 stars with thresholds 10 and 20
 		// gives 0.5.
-		progressBar.fillAmount = (float)(num2 - StarSystemHelper.GetStarsForLevel(startingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(num2) - StarSystemHelper.GetStarsForLevel(startingLevel));
-		progressBarEndValue = (float)(num - StarSystemHelper.GetStarsForLevel(endingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(num) - StarSystemHelper.GetStarsForLevel(endingLevel));
+		progressBar.fillAmount = (float)(rankedStarsBeforeRun - StarSystemHelper.GetStarsForLevel(startingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(rankedStarsBeforeRun) - StarSystemHelper.GetStarsForLevel(startingLevel));
+		progressBarEndValue = (float)(rankedStars - StarSystemHelper.GetStarsForLevel(endingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(rankedStars) - StarSystemHelper.GetStarsForLevel(endingLevel));
 		base.transform.localPosition = new Vector3(buttonPositionX + xOffset, base.transform.localPosition.y, base.transform.localPosition.z);
 	}
 

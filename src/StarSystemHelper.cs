@@ -251,7 +251,7 @@ public static class StarSystemHelper
 	//** Intro rule **
 	private static bool CheckUnlockIntroRule(int index)
   {
-		int num = 0;
+		int exercisesWithStars = 0;
 		// Racer n covers the 4 weeks from 4n-3 to 4n, for example racer 2 covers weeks 5 to 8.
 		// Only exercises 1 to 5 are counted here.
 		int endWeek = index * 4;
@@ -261,9 +261,9 @@ public static class StarSystemHelper
       {
 				if(StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w) > 0)
 				{
-					num++;
+					exercisesWithStars++;
 					// Unlocks as soon as 2 exercises in the block have at least one star.
-					if(exercisesForIntroUnlockRacer <= num)
+					if(exercisesForIntroUnlockRacer <= exercisesWithStars)
           {
 						return true;
 					}
@@ -277,15 +277,15 @@ public static class StarSystemHelper
 	//** Catch-up rule 1 (6 stars in 4 weeks) **
 	private static bool CheckUnlockRule1(int index)
   {
-		int num = 0;
+		int starsInBlock = 0;
 		int endWeek = index * 4;
 		for(int w = endWeek - 4 + 1; w <= endWeek; w++)
     {
 			for(int e = 0; e < 5; e++)
       {
-				num += StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w);
+				starsInBlock += StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w);
 				// Stars add up over the block, stopping as soon as 6 is reached.
-				if(starsRequiredToUnlockRacer <= num)
+				if(starsRequiredToUnlockRacer <= starsInBlock)
         {
 					return true;
 				}
@@ -314,12 +314,12 @@ public static class StarSystemHelper
 	//** Catch-up rule 3 (2nd week, any exercise) **
 	private static bool CheckUnlockRule3(int index)
   {
-		int week = index - 1;
+		int previousBlocks = index - 1;
 		// The second week of the racer's block, for example racer 3 checks week 10.
-		int firstWeek = week * 4 + weekThatUnlocksRacer;
-		for(int w = 0; w < 5; w++)
+		int unlockWeek = previousBlocks * 4 + weekThatUnlocksRacer;
+		for(int e = 0; e < 5; e++)
     {
-			if(StarSystemHelper.GetCollectedStarsForHiddenPictures(w + 1, firstWeek) > 0)
+			if(StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, unlockWeek) > 0)
       {
 				return true;
 			}

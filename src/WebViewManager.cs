@@ -11,7 +11,7 @@ public class WebViewManager : MonoBehaviour
 		webView = GetComponentInChildren<WebViewObject>();
 	}
 
-	public void ActiveWebView( string filePath )
+	public void ActiveWebView( string url )
 	{
 		// Repeat calls are ignored until CloseWebView clears isOpen.
 		if ( isOpen )return;
@@ -34,7 +34,7 @@ public class WebViewManager : MonoBehaviour
 		webView.SetMargins( 0, (int) webViewHeight, 0, 0 );
 		webView.SetVisibility( true );
 		transform.localScale = Vector3.one;
-		StartCoroutine(LoadHtmlFromUrl(filePath));
+		StartCoroutine(LoadHtmlFromUrl(url));
 	}
 
 	private IEnumerator LoadHtmlFromUrl(string url) {

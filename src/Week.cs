@@ -289,9 +289,9 @@ public class Week : MonoBehaviour
 
             // Key is week times 10 plus the zero-based exercise, for example week 3 exercise 5
             // gives 35.
-            int exercise = index * 10 + exerciseIndex;
+            int exerciseKey = index * 10 + exerciseIndex;
             int found = StarSystemHelper.GetObjectsFoundForHiddenPictures(exerciseIndex + 1, index);
-            worldRef.SetObjectsCount(exercise, exerciseDefinition.hiddenObjects.Count, found);
+            worldRef.SetObjectsCount(exerciseKey, exerciseDefinition.hiddenObjects.Count, found);
         }
     }
 }

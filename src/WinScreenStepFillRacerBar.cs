@@ -11,13 +11,13 @@ public class WinScreenStepFillRacerBar : WinScreenStep
     public override void TurnOn()
     {
         // Captured by the getter, which DOTween reads only once to get the start value.
-        int numbers = 0;
+        int startValue = 0;
         GameObject scoreBar = WinScreenManager.GetInstance().racerScore;
         Transform scoreText = scoreBar.transform.Find("Text");
 
         // Counts from zero to the found object count over one second, updating the text each tick.
         DOTween.Sequence()
-            .Append(DOTween.To(() => { return numbers; },
+            .Append(DOTween.To(() => { return startValue; },
                                    x => scoreText
                                             .GetComponent<Text>()
                                             .text = string.Format("{0}/{1}", x, ScoreMenu.GetObjectsNumber()),

@@ -191,17 +191,17 @@ public class World : MonoBehaviour, ParentGateDelegate {
     public void ScrollUp()
     {
         StopBob();
-        float yDestinationPosition = weeksContent.transform.localPosition.y;
+        float yCurrentPosition = weeksContent.transform.localPosition.y;
         GameObject arrow = weeksContent.transform.Find("TopLabel").Find("TopLabelArrows").gameObject;
         // Toggles between two positions. Content above 1100 goes back to 0; otherwise it goes to
         // 1200.
         float yFinalPosition = 1200f;
         
-        if (yDestinationPosition > yFinalPosition - 100) {
+        if (yCurrentPosition > yFinalPosition - 100) {
             yFinalPosition = 0;
         }
 
-        float absDiff = Mathf.Abs(yFinalPosition - yDestinationPosition);
+        float absDiff = Mathf.Abs(yFinalPosition - yCurrentPosition);
 
         // Dragging is disabled while the tween runs and enabled again when it ends. At 0.0003 s
         // per unit, going from 0 to 1200 takes 0.36 s.

@@ -104,10 +104,10 @@ public class WorldStats : MonoBehaviour
         iObjectsFound = 0;
         iMaxFindableObjects = 0;
 
-        // World N covers exercises 4N-3 through 4N, each with six hidden-picture puzzles; world 2
-        // reads exercises 5 to 8.
-        int exerciseIndex = 4 * worldIndex;
-        for (int i = exerciseIndex - 4 + 1; i <= exerciseIndex; ++i)
+        // World N covers weeks 4N-3 through 4N, each with six hidden-picture puzzles; world 2
+        // reads weeks 5 to 8.
+        int lastWeekIndex = 4 * worldIndex;
+        for (int i = lastWeekIndex - 4 + 1; i <= lastWeekIndex; ++i)
         {
             for (int j = 0; j < 6; ++j)
             {

@@ -44,7 +44,7 @@ namespace GalraNix
             System.Version currentVersion = new System.Version(GetCurrentVersion());
             System.Version minimumVersion = new System.Version(GetMinimumVersion(dict));
 
-            if (!IsCurrentVersionAboveMinimum(currentVersion, minimumVersion))
+            if (!IsCurrentVersionAtLeastMinimum(currentVersion, minimumVersion))
             {
                 HighlightsUtils.Log("current version is outdated");
                 return false;
@@ -53,7 +53,7 @@ namespace GalraNix
             return true;
         }
 
-        private bool IsCurrentVersionAboveMinimum(System.Version currentVersion, System.Version minimumVersion)
+        private bool IsCurrentVersionAtLeastMinimum(System.Version currentVersion, System.Version minimumVersion)
         {
             // Versions compare part by part as numbers, so 1.2.0 >= 1.10.0 is false because 2 <
             // 10.
