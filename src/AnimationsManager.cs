@@ -218,13 +218,10 @@ public class AnimationsManager : MonoBehaviour
 
     public Sequence AnimateWrongDot(GameObject dot, float targetScale)
     {
-        var seq =
-            DOTween.Sequence()
+        return DOTween.Sequence()
             .Append(dot.transform.DOScale(Vector3.one * targetScale, 0.2f))
             .Append(dot.transform.DOScale(Vector3.zero, 0.2f))
             .AppendCallback(() => GameObject.Destroy(dot));
-
-        return seq;
     }
 
     public Sequence IgniteObjects(HintButton hintButton, HiddenObject[] hiddenObjects)

@@ -33,12 +33,12 @@ public class AsyncProcessLoadingScreen : LoadingScreen
 
 	public void Open() {
 		isProcessing = true;
-		base.gameObject.transform.localScale = new Vector3(1, 1, 1);
+		transform.localScale = new Vector3(1, 1, 1);
 	}
 
 	public void Close() {
 		isProcessing = false;
-		base.gameObject.transform.localScale = new Vector3(0, 0, 0);
+		transform.localScale = new Vector3(0, 0, 0);
 	}
 
 	public void SetMessage(string message) {

@@ -25,13 +25,11 @@ public class CharacterMessagesManager : MonoBehaviour
 
     public string GetBonusPuzzleMessage()
     {
-        int currentWorld = MainMenuController.CurrentWorldIndex;
         return LocalizationHelper.GetLocalizedString("character0Message3");
     }
 
     public string GetWeekToDownloadMessage()
     {
-        int currentWorld = MainMenuController.CurrentWorldIndex;
         return LocalizationHelper.GetLocalizedString("characterdownloadprompt");
     }
 
@@ -81,7 +79,7 @@ public class CharacterMessagesManager : MonoBehaviour
 
         if (firstTimeWeSeeThisWorld)
         {
-            message = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message" + 1);
+            message = LocalizationHelper.GetLocalizedString("character" + currentWorld + "Message1");
             CustomPlayerPrefs.SetBool(KEY_IS_FIRST_TIME_WE_SEE_THIS_WORLD + currentWorld, false);
         }
         else

@@ -96,7 +96,7 @@ public class CustomHorizontalScrollSnap : HorizontalScrollSnap
         //Creates the same amount of copies as the number of pages the user has added.
         for (var i = 0; i < n; i++)
         {
-            var page = Instantiate(_screensContainer.transform.GetChild(i).gameObject) as GameObject;
+            var page = Instantiate(_screensContainer.transform.GetChild(i).gameObject);
             page.transform.SetParent(_screensContainer);
             page.transform.SetAsLastSibling();
             page.transform.localPosition = Vector3.zero;
@@ -139,8 +139,7 @@ public class CustomHorizontalScrollSnap : HorizontalScrollSnap
             var absPoz = _screensContainer.gameObject.GetComponent<RectTransform>().offsetMin.x;
             // Screen index from content offset; it goes negative when scrolled left of the start,
             // e.g. offsetMin.x = 1700 with stride 850 gives -2.
-            int currentScreenInEndlessScrolling = (int)(Mathf.Round(absPoz / (-(Distance + Spacing))));
-            return currentScreenInEndlessScrolling;
+            return (int)Mathf.Round(absPoz / (-(Distance + Spacing)));
         }
     }
 
@@ -166,7 +165,7 @@ public class CustomHorizontalScrollSnap : HorizontalScrollSnap
 
                 for (int i = 0; i < halfPageCount; i++)
                 {
-                    Pagination.transform.GetChild(i).GetComponent<Toggle>().isOn = corrScreenInEndlessScrolling == i ? true : false;
+                    Pagination.transform.GetChild(i).GetComponent<Toggle>().isOn = corrScreenInEndlessScrolling == i;
                 }
             }
         }

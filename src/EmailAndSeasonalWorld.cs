@@ -14,7 +14,7 @@ public class EmailAndSeasonalWorld : World {
 	private const string EMAIL_GIVEN_BY_USER = "has_user_given_email";
 
 	public static EmailAndSeasonalWorld Create(GameObject prefab, int index, int lastIndex) {
-		GameObject instance = Instantiate(prefab) as GameObject;
+		GameObject instance = Instantiate(prefab);
 		EmailAndSeasonalWorld worldSection = instance.GetComponent<EmailAndSeasonalWorld>();
 		worldSection.Init(index, lastIndex);
 		return worldSection;
@@ -55,7 +55,7 @@ public class EmailAndSeasonalWorld : World {
 		
 		SetAspect(assetBundle, binColor);
 
-		GameObject weeksContainer = transform.transform.Find("Weeks").Find("WeeksContent").gameObject;
+		GameObject weeksContainer = transform.Find("Weeks").Find("WeeksContent").gameObject;
 
 		//RACER
 		Sprite emailRacerThumbnail = assetBundle.LoadAsset<Sprite>("thumbnail");
@@ -90,9 +90,9 @@ public class EmailAndSeasonalWorld : World {
 		// Only on iPhone X with no specials is the fixer prefab used, untinted. Every other case
 		// gets the regular bottom tinted with binColor.
 		if (DeviceUtils.IsIPhoneX() && SpecialContentManager.GetInstance().validContent.Count == 0) {
-			GameObject weeksContainerBottom = Instantiate(bottomPanelIPhoneXFixer, weeksContainer.transform) as GameObject;
+			Instantiate(bottomPanelIPhoneXFixer, weeksContainer.transform);
 		} else {
-			GameObject weeksContainerBottom = Instantiate(weeksContainerBottomPrefab, weeksContainer.transform) as GameObject;
+			GameObject weeksContainerBottom = Instantiate(weeksContainerBottomPrefab, weeksContainer.transform);
 			weeksContainerBottom.GetComponent<Image>().color = binColor;
 		}
 	}

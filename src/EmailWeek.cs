@@ -8,7 +8,7 @@ public class EmailWeek : Week, ParentGateDelegate, EmailPopupDelegate {
 	/// Hides Week.Create, so callers must call EmailWeek.Create to get this Init.
 	/// </summary>
 	public static new EmailWeek Create(GameObject prefab, Color backgroundColor) {
-		GameObject instance = Instantiate(prefab) as GameObject;
+		GameObject instance = Instantiate(prefab);
 		
 		EmailWeek weekSection = instance.GetComponent<EmailWeek>();
 		weekSection.Init(backgroundColor);
@@ -35,9 +35,7 @@ public class EmailWeek : Week, ParentGateDelegate, EmailPopupDelegate {
 	}
 
 	protected override void Populate() {
-        string weekAssetBundlePath = "";
-
-        weekAssetBundlePath = DownloadUtils.GetWeekPathInStreamingAssets(index);
+        string weekAssetBundlePath = DownloadUtils.GetWeekPathInStreamingAssets(index);
 
 		WWW theWeekLoader = WWW.LoadFromCacheOrDownload(weekAssetBundlePath, CacheUtils.GetHashForAssetBundle("week" + index + ".assetbundle"));
 		// Spins on the main thread until the load finishes; no frame updates meanwhile.

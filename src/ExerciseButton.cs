@@ -11,7 +11,7 @@ public class ExerciseButton : MonoBehaviour {
 	/// Argument order is index, then week. EmailWeek passes the puzzle number 1–5 first.
 	/// </summary>
 	public static ExerciseButton Create(GameObject prefab, int index, int week, Sprite thumbnail) {
-		GameObject instance = Instantiate(prefab) as GameObject;
+		GameObject instance = Instantiate(prefab);
 		ExerciseButton exerciseButton = instance.GetComponent<ExerciseButton>();
 		exerciseButton.Init(index, week, thumbnail);
 
@@ -30,9 +30,9 @@ public class ExerciseButton : MonoBehaviour {
         for (int i = 0; i < 4; ++i)
         {
             if (i == stars) {
-                starsParent.transform.Find("Stars" + i).localScale = Vector3.one;
+                starsParent.Find("Stars" + i).localScale = Vector3.one;
             } else {
-                starsParent.transform.Find("Stars" + i).localScale = Vector3.zero;
+                starsParent.Find("Stars" + i).localScale = Vector3.zero;
             }
         }
 	}

@@ -11,7 +11,7 @@ public class FakeWeekWithSubscribeButton : MonoBehaviour {
 	/// as the prefab made it.
 	/// </summary>
 	public static FakeWeekWithSubscribeButton Create(GameObject prefab, int patternIndex, Color backgroundColor) {
-		GameObject instance = Instantiate(prefab) as GameObject;
+		GameObject instance = Instantiate(prefab);
 		FakeWeekWithSubscribeButton fakeWeekSection = instance.GetComponent<FakeWeekWithSubscribeButton>();
 		fakeWeekSection.Init(patternIndex, backgroundColor);
 		return fakeWeekSection;

@@ -27,9 +27,9 @@ public class LoadingScreen : MonoBehaviour
 		
 		Transform rotatingWheel = transform.Find("Canvas").Find("Panel").Find("RotatingWheel");
 
-		Sequence rotating = DOTween.Sequence()
-			.Append(rotatingWheel.transform.DOLocalRotate(new Vector3(0f, 0f, -180f), 1f).SetEase(Ease.Linear))
-			.Append(rotatingWheel.transform.DOLocalRotate(new Vector3(0f, 0f, 0f), 1f).SetEase(Ease.Linear))
+		DOTween.Sequence()
+			.Append(rotatingWheel.DOLocalRotate(new Vector3(0f, 0f, -180f), 1f).SetEase(Ease.Linear))
+			.Append(rotatingWheel.DOLocalRotate(new Vector3(0f, 0f, 0f), 1f).SetEase(Ease.Linear))
 			.SetLoops(-1);
 	}
 }

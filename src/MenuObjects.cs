@@ -54,7 +54,7 @@ public class MenuObjects : MonoBehaviour
 
     public void RefreshStartingPosition()
     {
-        startingMenuX = this.contentMenuObjects.transform.localPosition.x;
+        startingMenuX = contentMenuObjects.localPosition.x;
     }
 
     void OnDestroy()

@@ -143,7 +143,7 @@ public class PinchZoom : MonoBehaviour
 				parentScale.x = Mathf.Clamp(parentScale.x, MIN_SCALE.x, MAX_SCALE.x);
 				parentScale.y = Mathf.Clamp(parentScale.y, MIN_SCALE.y, MAX_SCALE.y);
 
-				var sequence = DOTween.Sequence()
+				DOTween.Sequence()
 				                      .Append (parentObject.transform.DOScale (parentScale, .1f))
 				                      .AppendCallback(() => {
 											MovePosition(CropPosition(this.transform.position));

@@ -71,7 +71,7 @@ public class RemoteConfigurationManager : MonoBehaviour
             {
 				HighlightsAbTest.GetInstance().InitWithRemoteData(text);
 
-				Dictionary<string, object> dictionary = (Json.Deserialize(text) as Dictionary<string, object>);
+				Dictionary<string, object> dictionary = Json.Deserialize(text) as Dictionary<string, object>;
 				// MiniJSON returns whole numbers as long, so the value is unboxed as long before
 				// narrowing to int. A missing "weeks" key throws here.
 				long weeks = (long)dictionary["weeks"];

@@ -44,8 +44,6 @@ public class SeasonalImage : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        string activeOfferName = SpecialContentManager.GetInstance().GetActiveOfferName();
-
         if (TryToLoadAssetBundle())
         {
             SetSprite();

@@ -52,7 +52,7 @@ public class SpecialContentManager : MonoBehaviour
         {
             bool isActive = (bool)specialContentEntry["isActive"];
 
-            SpecialContentDefinition def = new SpecialContentDefinition { };
+            SpecialContentDefinition def = new SpecialContentDefinition();
             def.name = specialContentEntry["name"] as string;
             def.title = specialContentEntry["title"] as string;
 

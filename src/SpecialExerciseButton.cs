@@ -44,7 +44,7 @@ public class SpecialExerciseButton : MonoBehaviour {
 		{
 			// Expects children named "Locked0" to "Locked4", one per number of puzzles played
 			// while locked.
-			starsParent.transform.Find("Locked" + exercisesPlayed).localScale = Vector3.one;
+			starsParent.Find("Locked" + exercisesPlayed).localScale = Vector3.one;
 		}
 		else
 		{
@@ -53,11 +53,11 @@ public class SpecialExerciseButton : MonoBehaviour {
 			{
 				if(i == collectedStars)
 				{
-					starsParent.transform.Find("Stars" + i).localScale = Vector3.one;
+					starsParent.Find("Stars" + i).localScale = Vector3.one;
 				}
 				else
 				{
-					starsParent.transform.Find("Stars" + i).localScale = Vector3.zero;
+					starsParent.Find("Stars" + i).localScale = Vector3.zero;
 				}
 			}
 		}

@@ -26,13 +26,13 @@ public class StarCounterInWinScreen : StarCounter
 			isActive = false;
 			// Scaling to zero hides the counter while keeping the object active, so Start still
 			// runs.
-			base.transform.localScale = Vector3.zero;
+			transform.localScale = Vector3.zero;
 		}
 	}
 
 	private void Start()
 	{
-		buttonPositionX = base.transform.localPosition.x;
+		buttonPositionX = transform.localPosition.x;
 		int totalNumberOfStars = StarSystemHelper.GetTotalNumberOfStars();
 		int decideLaterNumberOfStars = StarSystemHelper.GetDecideLaterNumberOfStars();
 		// Stars counted toward rank now, and the count before this run.
@@ -52,7 +52,7 @@ public class StarCounterInWinScreen : StarCounter
 		// gives 0.5.
 		progressBar.fillAmount = (float)(rankedStarsBeforeRun - StarSystemHelper.GetStarsForLevel(startingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(rankedStarsBeforeRun) - StarSystemHelper.GetStarsForLevel(startingLevel));
 		progressBarEndValue = (float)(rankedStars - StarSystemHelper.GetStarsForLevel(endingLevel)) / (float)(StarSystemHelper.GetStarsToNextLevel(rankedStars) - StarSystemHelper.GetStarsForLevel(endingLevel));
-		base.transform.localPosition = new Vector3(buttonPositionX + xOffset, base.transform.localPosition.y, base.transform.localPosition.z);
+		transform.localPosition = new Vector3(buttonPositionX + xOffset, transform.localPosition.y, transform.localPosition.z);
 	}
 
 	public Sequence PerformAnimation()

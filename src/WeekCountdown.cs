@@ -18,17 +18,14 @@ public class WeekCountdown : MonoBehaviour {
 
     private void Init(int patternIndex, Color backgroundColor)
     {
-        GameObject currentPattern = null;
         // Only 0 keeps Pattern1; any other value keeps Pattern2. Callers pass the world's (index -
         // 1) % 2.
         switch (patternIndex)
         {
             case 0:
-                currentPattern = gameObject.transform.Find("Pattern1").gameObject;
 				gameObject.transform.Find("Pattern2").gameObject.SetActive(false);
                 break;
             default:
-                currentPattern = gameObject.transform.Find("Pattern2").gameObject;
 				gameObject.transform.Find("Pattern1").gameObject.SetActive(false);
                 break;
         }

@@ -16,7 +16,7 @@ public class WinScreenStepRacerYay : WinScreenStep
 		// The character drops to local Y 0 over the first half of the one-second slide.
 		DOTween.Sequence()
 			// Append: animate sequentially
-			.Append(yay.transform.DOMove(endPos.transform.position, 1.0f).SetEase(Ease.OutBack))
+			.Append(yay.transform.DOMove(endPos.position, 1.0f).SetEase(Ease.OutBack))
 			.Join(character.transform.DOLocalMoveY(0, 0.5f))
 			.AppendInterval(0.2f)
 			.AppendCallback(() => { TurnOff(); });

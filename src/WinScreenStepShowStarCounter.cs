@@ -13,7 +13,7 @@ public class WinScreenStepShowStarCounter : WinScreenStep
 
 		// Confetti starts only after the counter animation finishes, gold when the player is
 		// levelling up.
-		starCounter.GetComponent<StarCounterInWinScreen>().PerformAnimation()
+		starCounter.PerformAnimation()
 			.AppendCallback(delegate {
 				if (MainMenuView.isLevelingUp) {
 					WinScreenManager.GetInstance().confetti_gold.Play();

@@ -85,8 +85,7 @@ public class WorldStats : MonoBehaviour
     {
         TimeSpan time = TimeSpan.FromSeconds(fBestTime);
         // TotalMinutes keeps hours in the minutes field, so 3725 seconds reads as 62:05.
-        string formattedTime = string.Format("{0:00}:{1:00}", (int)time.TotalMinutes, time.Seconds);
-        return formattedTime;
+        return string.Format("{0:00}:{1:00}", (int)time.TotalMinutes, time.Seconds);
     }
 
     void SetTitle()

@@ -29,7 +29,7 @@ public class WorldStatsPopup : MonoBehaviour {
     #region Public methods
     public void Open(int worldIndex, Transform panel, Color color, string globalValue)
     {
-        mainPanel.transform.Find("SmartPanel").Find("Center").GetComponent<Image>().color = color;
+        mainPanel.Find("SmartPanel").Find("Center").GetComponent<Image>().color = color;
 
         mainPanel.Find("SmartPanel").Find("Value").GetComponent<Text>().text = globalValue;
 

@@ -67,7 +67,7 @@ namespace GalraNix
         {
             // Reads PlayerPrefs on each call rather than the field cached in Awake. Any value
             // other than 1, including the default 0, counts as not accepted.
-            return (PlayerPrefs.GetInt(TOKEN_COLLECTED_TAG, 0) == 1 ? true : false);
+            return PlayerPrefs.GetInt(TOKEN_COLLECTED_TAG, 0) == 1;
         }
 
         public void TrackPushNotificationOpenRate(string pushData)
