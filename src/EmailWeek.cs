@@ -53,7 +53,7 @@ public class EmailWeek : Week, ParentGateDelegate, EmailPopupDelegate {
 		int stars = 0;
 		// Five regular puzzles use thumbnail1.png to thumbnail5.png and exercise numbers 1 to 5.
 		// stars counts puzzles with at least one star (0–5) and is passed to the special button.
-		for(int i=0; i<5; ++i) {
+		for(int i=0; i<SubscriptionManager.GAMES_IN_WEEK; ++i) {
 			string thumbnailName = "thumbnail" + (i+1) + ".png";
 			Sprite thumbnail = theWeekLoader.assetBundle.LoadAsset<Sprite>(thumbnailName);
 			ExerciseButton button = ExerciseButton.Create(exerciseButtonPrefab, (i+1), index, thumbnail);

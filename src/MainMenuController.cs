@@ -451,7 +451,7 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
         int numberOfWeeks = SubscriptionManager.GetInstance().GetNumberOfEligibleWeeks() + 1;
         // Ceiling division by four weeks per world. For example, 5 eligible weeks plus 1 gives 6,
         // and (6 + 3) / 4 = 2 pages.
-        int numPages = (numberOfWeeks + 4 - 1) / 4;
+        int numPages = (numberOfWeeks + SubscriptionManager.WEEKS_IN_WORLD - 1) / SubscriptionManager.WEEKS_IN_WORLD;
 
         // Add Email world
         mainMenuView.AddEmailWorld(numPages);
@@ -501,11 +501,11 @@ public class MainMenuController : MonoBehaviour, IAndroidHardwareBackButtonHandl
         // This is the week's position inside its world, assuming four weeks per world. For
         // example, week 6 in world 2 gives 6 - 4 = 2, which is then raised to 3 before the lookup
         // below. Position 4 is left as is.
-        int weekIndexInWorld = weekIndex - (worldIndex - 1) * 4;
+        int weekIndexInWorld = weekIndex - (worldIndex - 1) * SubscriptionManager.WEEKS_IN_WORLD;
 
         mainMenuView.GoToWorld(worldIndex);
 
-        if(weekIndexInWorld != 4)
+        if(weekIndexInWorld != SubscriptionManager.WEEKS_IN_WORLD)
         {
             weekIndexInWorld++;
         }

@@ -27,7 +27,7 @@ public class SpecialExerciseButton : MonoBehaviour {
 	{
 		this.week = week;
 		// The debug configuration flag can unlock it without any puzzle played.
-		isEnabled = exercisesPlayed >= 5 || CustomGlobals.Configuration.DEBUG_GetSuperChallengesLockStatus();
+		isEnabled = exercisesPlayed >= SubscriptionManager.GAMES_IN_WEEK || CustomGlobals.Configuration.DEBUG_GetSuperChallengesLockStatus();
 		
 		// Thumbnail
 		GetComponent<Image>().sprite = thumbnail;

@@ -62,9 +62,9 @@ public class StarCounterInWinScreen : StarCounter
 		sequence.Append(ShowWithAnimation()).AppendCallback(delegate
 		{
 			WinScreenManager.GetInstance().starsParticle.Play();
-			WinScreenManager.GetInstance().starsParticle.transform.DOMove(WinScreenManager.GetInstance().starCounter.transform.position, 0.75f).SetEase(Ease.OutSine);
+			WinScreenManager.GetInstance().starsParticle.transform.DOMove(WinScreenManager.GetInstance().starCounter.transform.position, TRAIL_DURATION).SetEase(Ease.OutSine);
 		})
-			.AppendInterval(0.75f)
+			.AppendInterval(TRAIL_DURATION)
 			.AppendCallback(delegate
 			{
 				WinScreenManager.GetInstance().starsParticle.Stop();

@@ -254,10 +254,10 @@ public static class StarSystemHelper
 		int exercisesWithStars = 0;
 		// Racer n covers the 4 weeks from 4n-3 to 4n, for example racer 2 covers weeks 5 to 8.
 		// Only exercises 1 to 5 are counted here.
-		int endWeek = index * 4;
-		for(int w = endWeek - 4 + 1; w <= endWeek; w++)
+		int endWeek = index * SubscriptionManager.WEEKS_IN_WORLD;
+		for(int w = endWeek - SubscriptionManager.WEEKS_IN_WORLD + 1; w <= endWeek; w++)
     {
-			for(int e = 0; e < 5; e++)
+			for(int e = 0; e < SubscriptionManager.GAMES_IN_WEEK; e++)
       {
 				if(StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w) > 0)
 				{
@@ -278,10 +278,10 @@ public static class StarSystemHelper
 	private static bool CheckUnlockRule1(int index)
   {
 		int starsInBlock = 0;
-		int endWeek = index * 4;
-		for(int w = endWeek - 4 + 1; w <= endWeek; w++)
+		int endWeek = index * SubscriptionManager.WEEKS_IN_WORLD;
+		for(int w = endWeek - SubscriptionManager.WEEKS_IN_WORLD + 1; w <= endWeek; w++)
     {
-			for(int e = 0; e < 5; e++)
+			for(int e = 0; e < SubscriptionManager.GAMES_IN_WEEK; e++)
       {
 				starsInBlock += StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w);
 				// Stars add up over the block, stopping as soon as 6 is reached.
@@ -298,8 +298,8 @@ public static class StarSystemHelper
 	//** Catch-up rule 2 (last exercise of any week) **
 	private static bool CheckUnlockRule2(int index)
   {
-		int endWeek = index * 4;
-		for(int w = endWeek - 4 + 1; w <= endWeek; w++)
+		int endWeek = index * SubscriptionManager.WEEKS_IN_WORLD;
+		for(int w = endWeek - SubscriptionManager.WEEKS_IN_WORLD + 1; w <= endWeek; w++)
     {
 			// Looks only at exercise 6 in each week of the block.
 			if(StarSystemHelper.GetCollectedStarsForHiddenPictures(6, w) > 0)
@@ -316,8 +316,8 @@ public static class StarSystemHelper
   {
 		int previousBlocks = index - 1;
 		// The second week of the racer's block, for example racer 3 checks week 10.
-		int unlockWeek = previousBlocks * 4 + weekThatUnlocksRacer;
-		for(int e = 0; e < 5; e++)
+		int unlockWeek = previousBlocks * SubscriptionManager.WEEKS_IN_WORLD + weekThatUnlocksRacer;
+		for(int e = 0; e < SubscriptionManager.GAMES_IN_WEEK; e++)
     {
 			if(StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, unlockWeek) > 0)
       {
@@ -331,10 +331,10 @@ public static class StarSystemHelper
 	//** Catch-up rule 4 (3 stars in any exercise) **
 	private static bool CheckUnlockRule4(int index)
   {
-		int endWeek = index * 4;
-		for(int w = endWeek - 4 + 1; w <= endWeek; w++)
+		int endWeek = index * SubscriptionManager.WEEKS_IN_WORLD;
+		for(int w = endWeek - SubscriptionManager.WEEKS_IN_WORLD + 1; w <= endWeek; w++)
     {
-			for(int e = 0; e < 5; e++)
+			for(int e = 0; e < SubscriptionManager.GAMES_IN_WEEK; e++)
       {
 				// Needs exactly 3 stars in one exercise among 1 to 5 of the block.
 				if(StarSystemHelper.GetCollectedStarsForHiddenPictures(e + 1, w) == 3)
@@ -393,7 +393,7 @@ public static class StarSystemHelper
 
 		// Unlocks when exercises 1 to 5 of the week each have at least one star; exercise 6 is not
 		// required.
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < SubscriptionManager.GAMES_IN_WEEK; i++)
 		{
 			if(GetCollectedStarsForHiddenPictures(i + 1, week) == 0)
 			{

@@ -131,7 +131,7 @@ public class Week : MonoBehaviour
         // separate files "thumbnail1.png" to "thumbnail6.png".
         Sprite[] thumbnails = bundle.LoadAssetWithSubAssets<Sprite>("thumbnail");
 
-        for(int i = 0; i < 5; i++)
+        for(int i = 0; i < SubscriptionManager.GAMES_IN_WEEK; i++)
         {
             Sprite thumb;
             if(thumbnails.Length > 0)

@@ -344,13 +344,13 @@ public class World : MonoBehaviour, ParentGateDelegate {
         int totalNumberOfWeeks = SubscriptionManager.GetInstance().GetNumberOfEligibleWeeks();
         // With 10 eligible weeks, worlds 1 and 2 show 4 weeks and world 3 shows 2. Later worlds
         // show none, and so does world 3 when the total is 8.
-        int weeksPerBookbin = totalNumberOfWeeks / 4;
-        int lastWeeksPerBookbin = totalNumberOfWeeks % 4;
+        int weeksPerBookbin = totalNumberOfWeeks / SubscriptionManager.WEEKS_IN_WORLD;
+        int lastWeeksPerBookbin = totalNumberOfWeeks % SubscriptionManager.WEEKS_IN_WORLD;
 
         int displayedWeeks = 0; 
         if (index <= weeksPerBookbin)
         {
-            displayedWeeks = 4;
+            displayedWeeks = SubscriptionManager.WEEKS_IN_WORLD;
         }
         else if (index == weeksPerBookbin + 1)
         {
@@ -370,7 +370,7 @@ public class World : MonoBehaviour, ParentGateDelegate {
         for (int i = 0; i < displayedWeeks; i++)
         {
             // Weeks run on across worlds: world 3 starts at week 9.
-            int weekIndex = i + 1 + (index - 1) * 4;
+            int weekIndex = i + 1 + (index - 1) * SubscriptionManager.WEEKS_IN_WORLD;
             Week week = Week.Create(weekPrefab, weekIndex, (index - 1) % 2, binColor, this);
             week.transform.SetParent(weeksContent.transform);
             week.transform.localScale = Vector3.one;
@@ -380,7 +380,7 @@ public class World : MonoBehaviour, ParentGateDelegate {
         }
 
         // Any world with fewer than 4 weeks gets a countdown, including worlds with none.
-        if (UserManager.GetInstance().IsSubscriber() && displayedWeeks < 4)
+        if (UserManager.GetInstance().IsSubscriber() && displayedWeeks < SubscriptionManager.WEEKS_IN_WORLD)
         {
             WeekCountdown weekCountdown = WeekCountdown.Create(countdownPrefab, (index - 1) % 2, binColor);
             weekCountdown.transform.SetParent(weeksContent.transform);
@@ -441,7 +441,7 @@ public class World : MonoBehaviour, ParentGateDelegate {
 		WWW www;
 		// Worlds up to 4 load from streaming assets, checked against a stored hash. Later worlds
 		// load from the documents folder.
-		if (index > 4)
+		if (index > SubscriptionManager.WORLDS_WHEN_YOU_START)
 		{
 			path = "file://" + DownloadUtils.GetWorldPathInDocuments (index);
 			www = WWW.LoadFromCacheOrDownload (path, 0);

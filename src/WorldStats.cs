@@ -105,8 +105,8 @@ public class WorldStats : MonoBehaviour
 
         // World N covers weeks 4N-3 through 4N, each with six hidden-picture puzzles; world 2
         // reads weeks 5 to 8.
-        int lastWeekIndex = 4 * worldIndex;
-        for (int i = lastWeekIndex - 4 + 1; i <= lastWeekIndex; ++i)
+        int lastWeekIndex = SubscriptionManager.WEEKS_IN_WORLD * worldIndex;
+        for (int i = lastWeekIndex - SubscriptionManager.WEEKS_IN_WORLD + 1; i <= lastWeekIndex; ++i)
         {
             for (int j = 0; j < 6; ++j)
             {
